@@ -1,0 +1,13 @@
+using UnityEngine;
+using System;
+
+[System.Serializable]
+public class MaterialSwap
+{
+	public string	src_material_ = string.Empty;
+	public string	dst_material_ = string.Empty;
+}
+
+public class MaterialSwaplist : ScriptableObject {
+	public MaterialSwap [] material_swap_list_;
+}
