@@ -167,7 +167,7 @@ public class SkiSpeedControlState : CustomMonoBehaviour
     void inputCallback(InputMode i_type)
     {
         
-        if (i_type == InputMode.INPUT_DOWN)
+        if (i_type == InputMode.INPUT_START)
         {
             i_button_.Scale(new Vector3(1, 1, 1), new Vector3(1.1f, 1.1f, 1.1f));
         }

@@ -7,24 +7,6 @@ public enum ShadowCascades {
 	four_cascades
 }
 
-#region Input Controller
-	public enum InputType {
-		NO_INPUT	=	0,
-		TAP			=	1,
-		DOUBLE_TAP	=	2,
-		SWIPE		=	4,
-	}
-	
-	public enum InputMode {
-		INPUT_START	= 0,
-		INPUT_RELEASE,
-		LEFT_SWIPE,
-		RIGHT_SWIPE,
-	}
-	
-	public delegate void InputCallback ();
-	public delegate void InputCallback<T> (T arg1);
-#endregion
 
 public enum SplineType
 {

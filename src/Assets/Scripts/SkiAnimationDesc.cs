@@ -9,9 +9,9 @@ public class SkiAnimationDesc : ScriptableObject {
 
 	public string param_name_ = "Animation Action";
 
-	public AnimParamType param_type_ = AnimParamType.ACTION;
+	public AnimParamType param_type_ = AnimParamType.ParamValue;
 
-	public AnimParamValueType value_type_ = AnimParamValueType.FLOAT;
+	public AnimParamValueType value_type_ = AnimParamValueType.FLOAT_param;
 
 	public bool use_fixed_value_ = false;
 	public float fixed_value_ = 1.0f;

@@ -53,7 +53,7 @@ public class SkiReplayState : CustomMonoBehaviour
     void Skip()
     {
         if( ski_controller_.spline_follower_.cam_current )
-            ski_controller_.spline_follower_.UpdateSUPERMEGAAWSOMECAM( ski_controller_.spline_follower_.cam_current.transform.parent.gameObject );
+            ski_controller_.spline_follower_.UpdateSUPERMEGAAWSOMECAM( ski_controller_.spline_follower_.cam_current.transform.parent.gameObject, false );
         ComponentSingleton<SkiRaceGameScene>.Instance.moveToResultsState();
     }
 
@@ -110,7 +110,7 @@ public class SkiReplayState : CustomMonoBehaviour
 
     private void endReplayState()
     {
-        ski_controller_.spline_follower_.UpdateSUPERMEGAAWSOMECAM( null );
+        ski_controller_.spline_follower_.UpdateSUPERMEGAAWSOMECAM( null, false );
         ComponentSingleton<SkiRaceGameScene>.Instance.moveToResultsState();
     }
 

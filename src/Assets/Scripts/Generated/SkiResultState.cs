@@ -70,7 +70,7 @@ public class SkiResultState : CustomMonoBehaviour
         ComponentSingleton<SkiRaceGameScene>.Instance.ski_controller_.resetAnim();
         if( endrace_animation_queue_ )
             endrace_animation_queue_.setParamValue(
-                ComponentSingleton<SkiRaceGameScene>.Instance.ski_controller_.animation_controller_ );
+                ComponentSingleton<SkiRaceGameScene>.Instance.ski_controller_.animation_controller_, 1 );
 
         for( int i = 1; i < friend_rankings_.Length; ++i ) {
             Destroy( friend_rankings_[i].gameObject );
@@ -160,24 +160,24 @@ public class SkiResultState : CustomMonoBehaviour
                             out difficulty3, out execution3, out variation3, new int[]{1,2,3,4,5,6} );
 
         if (execution*10f >= 9.0f) {
-            ComponentSingleton<QuavitecMain>.Instance.Award(Achievements.AchievementIDs.All9Execution);
+            ComponentSingleton<QuavitecMain>.Instance.Award(AchievementIDs.All9Execution);
         }
         if (difficulty*10.0f >= 9.0f) {
-            ComponentSingleton<QuavitecMain>.Instance.Award( Achievements.AchievementIDs.All9Dificulty );
+            ComponentSingleton<QuavitecMain>.Instance.Award( AchievementIDs.All9Dificulty );
         }
         if( all_features_ ) {
-            ComponentSingleton<QuavitecMain>.Instance.Award(Achievements.AchievementIDs.AllFeatures);
+            ComponentSingleton<QuavitecMain>.Instance.Award(AchievementIDs.AllFeatures);
         }
 
         if (variation2 * 10 >= 9 && ComponentSingleton<SkiRaceGameScene>.Instance.chosen_fixed_path_ == 2) {
-            ComponentSingleton<QuavitecMain>.Instance.Award(Achievements.AchievementIDs.JibAVariation);
+            ComponentSingleton<QuavitecMain>.Instance.Award(AchievementIDs.JibAVariation);
         }
         if (variation2 * 10 >= 9 && ComponentSingleton<SkiRaceGameScene>.Instance.chosen_fixed_path_ == 1)
         {
-            ComponentSingleton<QuavitecMain>.Instance.Award(Achievements.AchievementIDs.JibBVariation);
+            ComponentSingleton<QuavitecMain>.Instance.Award(AchievementIDs.JibBVariation);
         }
         if (allBair_low) {
-            ComponentSingleton<QuavitecMain>.Instance.Award(Achievements.AchievementIDs.MinBAir);
+            ComponentSingleton<QuavitecMain>.Instance.Award(AchievementIDs.MinBAir);
         }
     }
 

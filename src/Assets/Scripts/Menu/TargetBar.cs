@@ -72,9 +72,9 @@ public class TargetBar : CustomMonoBehaviour
 
 			float factor = (bar.gameObject.transform.position.x - minPosition.position.x) / rangeX;
 			Vector3 targetPosition = minPosition.position + factor * range;
-			bar.transform.position = bar.transform.position.setY(targetPosition.y);
+			bar.transform.position = VectorUtil.setY(bar.transform.position, targetPosition.y);
 
-			bar.transform.localScale = bar.transform.localScale.setY(Mathf.Lerp(bar_height_min_, bar_height_max_, factor));
+			bar.transform.localScale = VectorUtil.setY(bar.transform.localScale, Mathf.Lerp(bar_height_min_, bar_height_max_, factor));
 
 			float f = (Mathf.Abs(i)) / ((float)numVisibleBarsHalf);
 			bar.color = color_gradient_.Evaluate(f);

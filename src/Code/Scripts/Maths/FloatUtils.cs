@@ -21,7 +21,7 @@ public static class FloatUtil
     return (((m3 *factor - m4) * factor + m0 ) * factor + p_1);
   }
 
-  public static float getFactorBetween(float evaluate, float first, float second, bool clamp)
+  public static float getFactorBetween(float evaluate, float first, float second, bool clamp = true)
   {
 
     return clamp ? (evaluate - first)/ClampNoZero(second - first) :
@@ -67,7 +67,7 @@ public class FloatRange
     max_ = max;
   }
 
-  public bool isInRange(float f_value, bool include_equal)
+  public bool isInRange(float f_value, bool include_equal = true)
   {
     return include_equal ? (f_value >= min_ && f_value <= max_) : (f_value > min_ && f_value < max_);
   }

@@ -99,7 +99,7 @@ public class PositionTweenedObject : MonoBehaviour
     }
   }
 
-  public void ShowPanel(System.Action callback)
+  public void ShowPanel(System.Action callback = null)
   {
     if(active_)
     {

@@ -20,7 +20,7 @@ public static class ArrayUtil
     int index,
     out T t_1,
     out T t_2,
-    bool looped)
+    bool looped = false)
     where T : struct
   {
     int max = array.Length - 1;
@@ -91,7 +91,7 @@ public static class ArrayUtil
     return false;
   }
 
-  public static bool ArrayAdd<T>(ref T[] array, T add_value, bool check_duplicates) where T : class
+  public static bool ArrayAdd<T>(ref T[] array, T add_value, bool check_duplicates = true) where T : class
   {
     if (array == null)
     {
@@ -137,7 +137,7 @@ public static class ArrayUtil
     return -1;
   }
 
-  public static void ArrayInsert<T>(ref T[] array, T insert, int index, bool check_duplicates, bool resize_array) where T : class
+  public static void ArrayInsert<T>(ref T[] array, T insert, int index, bool check_duplicates = true, bool resize_array = true) where T : class
   {
     if (check_duplicates && array != null && ArrayContains(array, insert))
     {
@@ -160,7 +160,7 @@ public static class ArrayUtil
     array[index] = insert;
   }
 
-  public static void ArrayRemove<T>(ref T[] array, T item, bool resize_array) where T : Object
+  public static void ArrayRemove<T>(ref T[] array, T item, bool resize_array = true) where T : Object
   {
 
     int index = ArrayIndex(array, item);
@@ -169,7 +169,7 @@ public static class ArrayUtil
       ArrayRemove(ref array, index, resize_array);
   }
 
-  public static void ArrayRemove<T>(ref T[] array, int index, bool resize_array) where T : Object
+  public static void ArrayRemove<T>(ref T[] array, int index, bool resize_array = true) where T : Object
   {
     for (int i = index; i < array.Length - 1; ++i)
     {

@@ -294,7 +294,7 @@ public class MomentumSoundController : ComponentSingleton<MomentumSoundControlle
 				SoundTools.Instance.playSoundOneShot("crowd_massive_oneshot", 128, 1.0f, false, 0.98f, 1.02f, SoundTools.OneShotOutput.CROWD_POSITIVE);
 			}else if(SkiRaceGameScene.Instance.ski_controller_.current_momentum_level_ == SectionedMomentumLevel.MED){
 				SoundTools.Instance.playSoundOneShot("crowd_cheering_big", 128, 1.0f, false, 0.98f, 1.02f, SoundTools.OneShotOutput.CROWD_POSITIVE);
-			}else if(SkiRaceGameScene.Instance.ski_controller_.current_momentum_level_ == SectionedMomentumLevel.NONE){
+			}else if(SkiRaceGameScene.Instance.ski_controller_.current_momentum_level_ == SectionedMomentumLevel.LOW){
 				SoundTools.Instance.playSoundOneShot("crowd_cheering_med", 128, 1.0f, false, 0.98f, 1.02f, SoundTools.OneShotOutput.CROWD_POSITIVE);
 			}
 		}else{

@@ -1,0 +1,167 @@
+// The Unity player's part: loads scene 0, runs the frames and turns typed commands into input.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using UnityEngine;
+
+public static class Player
+{
+	static Vector2 touch_position_;
+
+	public static float FrameStep
+	{
+		get { return 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30); }
+	}
+
+	//---------------------------------------------------------------------
+	public static void Boot()
+	{
+		Scenes.Register();
+		Application.LoadLevel(0);
+		Wait(0);
+	}
+
+	//---------------------------------------------------------------------
+	public static void Wait(float seconds)
+	{
+		int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / FrameStep));
+		for (int i = 0; i < frames; ++i)
+		{
+			PlayerLoop.Step(FrameStep);
+		}
+	}
+
+	//---------------------------------------------------------------------
+	// the active object of that name, or null
+	public static GameObject Find(string name)
+	{
+		foreach (GameObject go in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
+		{
+			if (go.name == name && go.activeInHierarchy)
+			{
+				return go;
+			}
+		}
+		return null;
+	}
+
+	//---------------------------------------------------------------------
+	// what the screen shows: each active label's text and sprite's name, by object
+	public static List<string> Show()
+	{
+		List<string> lines = new List<string>();
+		foreach (UIWidget widget in UnityEngine.Object.FindObjectsOfType(typeof(UIWidget)))
+		{
+			if (!widget.enabled)
+			{
+				continue;
+			}
+			UILabel label = widget as UILabel;
+			UISprite sprite = widget as UISprite;
+			if (label != null)
+			{
+				lines.Add(path(widget) + ": \"" + label.text + "\"");
+			}
+			else if (sprite != null)
+			{
+				lines.Add(path(widget) + ": [" + sprite.spriteName + "]");
+			}
+		}
+		return lines;
+	}
+
+	static string path(Component widget)
+	{
+		Transform parent = widget.transform.parent;
+		return parent ? parent.name + "/" + widget.name : widget.name;
+	}
+
+	//---------------------------------------------------------------------
+	// runs one typed command; false when the program should end
+	public static bool Execute(string line)
+	{
+		string[] words = line.Trim().Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0)
+		{
+			return true;
+		}
+		string arg = words.Length > 1 ? string.Join(" ", words, 1, words.Length - 1) : string.Empty;
+		switch (words[0])
+		{
+			case "click":
+			case "press":
+			case "release":
+				GameObject target = Find(arg);
+				if (target == null)
+				{
+					Console.WriteLine("no active object named '" + arg + "'");
+					return true;
+				}
+				bool delivered = words[0] == "click" ? UICamera.Notify(target, "OnClick", null) : UICamera.Notify(target, "OnPress", words[0] == "press");
+				if (!delivered)
+				{
+					Console.WriteLine("'" + arg + "' does not take input now");
+				}
+				Wait(0);
+				break;
+			case "touch":
+				if (words.Length > 1 && words[1] == "down")
+				{
+					touch_position_ = words.Length > 3 ? new Vector2(float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture)) : new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
+					Input.SetTouches(new Touch(0, touch_position_, TouchPhase.Began, 1));
+				}
+				else if (words.Length > 1 && words[1] == "up")
+				{
+					Input.SetTouches(new Touch(0, touch_position_, TouchPhase.Ended, 1));
+				}
+				else
+				{
+					Console.WriteLine("touch takes 'down [x y]' or 'up'");
+					return true;
+				}
+				Wait(0);
+				break;
+			case "key":
+				if (arg != "escape")
+				{
+					Console.WriteLine("unknown key '" + arg + "'");
+					return true;
+				}
+				Input.PressKey(KeyCode.Escape);
+				Wait(0);
+				break;
+			case "wait":
+				float seconds;
+				if (!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+				{
+					Console.WriteLine("wait takes a number of seconds");
+					return true;
+				}
+				Wait(seconds);
+				break;
+			case "show":
+				foreach (string shown in Show())
+				{
+					Console.WriteLine(shown);
+				}
+				break;
+			case "quit":
+				return false;
+			default:
+				Console.WriteLine("unknown command '" + words[0] + "'");
+				break;
+		}
+		return true;
+	}
+
+	//---------------------------------------------------------------------
+	public static void Main()
+	{
+		Boot();
+		string line;
+		while ((line = Console.ReadLine()) != null && Execute(line))
+		{
+		}
+		PlayerPrefs.Save();
+	}
+}

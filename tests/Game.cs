@@ -1,0 +1,25 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Starts the program as the host does, on a fresh data folder (PlayerPrefs, score store).
+public static class Game
+{
+	public static string Start(string data_path = null)
+	{
+		data_path = data_path ?? Path.Combine(Path.GetTempPath(), "quavitec-test-" + Guid.NewGuid().ToString("N"));
+		Environment.SetEnvironmentVariable("QUAVITEC_DATA_PATH", data_path);
+		Player.Boot();
+		Player.Wait(3);
+		return data_path;
+	}
+
+	public static T Find<T>(string name) where T : Component
+	{
+		GameObject go = Player.Find(name);
+		return go ? go.GetComponent<T>() : null;
+	}
+}
