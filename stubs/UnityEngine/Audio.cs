@@ -20,7 +20,7 @@ namespace UnityEngine
     {
         bool playing_;
         bool paused_;
-        float started_at_;
+        double started_at_;
         public AudioClip clip;
         public float volume = 1f;
         public float pitch = 1f;
@@ -35,21 +35,19 @@ namespace UnityEngine
             get
             {
                 if (!playing_ || paused_ || clip == null) return false;
-                if (!loop && Time.realtimeSinceStartup - started_at_ >= clip.length / Math.Max(Math.Abs(pitch), 1e-6f)) playing_ = false;
+                if (!loop && Time.realtime_ - started_at_ >= clip.length / Math.Max(Math.Abs(pitch), 1e-6f)) playing_ = false;
                 return playing_;
             }
         }
-        public float time { get { return playing_ && clip != null ? Time.realtimeSinceStartup - started_at_ : 0f; } }
 
         public void Play()
         {
             if (paused_ && playing_) { paused_ = false; return; }
             playing_ = true;
             paused_ = false;
-            started_at_ = Time.realtimeSinceStartup;
+            started_at_ = Time.realtime_;
             Console.Out.WriteLine("AudioSource " + gameObject.name + ": play " + (clip != null ? clip.name : "(no clip)"));
         }
-        public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
         public void PlayOneShot(AudioClip c, float volumeScale)
         {
             Console.Out.WriteLine("AudioSource " + gameObject.name + ": play " + (c != null ? c.name : "(no clip)"));
@@ -65,7 +63,6 @@ namespace UnityEngine
         Dictionary<int, float> layer_weights_ = new Dictionary<int, float>();
         List<string> layers_ = new List<string> { "Base Layer" };
         string state_;
-        public float speed = 1f;
 
         internal override void ResetClone()
         {
@@ -83,7 +80,6 @@ namespace UnityEngine
             return layers_.Count - 1;
         }
         public void SetFloat(string name, float value) { params_[name] = value; }
-        public float GetFloat(string name) { return params_.TryGetValue(name, out object v) && v is float f ? f : 0f; }
         public void SetBool(string name, bool value) { params_[name] = value; }
         public void SetInteger(string name, int value) { params_[name] = value; }
         public void SetLayerWeight(int layerIndex, float weight) { layer_weights_[layerIndex] = weight; }

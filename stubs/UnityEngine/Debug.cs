@@ -5,11 +5,11 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static void Log(object message) { Console.Out.WriteLine(message); }
+        public static void Log(object message) { Console.Out.WriteLine(message ?? "Null"); }
         public static void Log(object message, Object context) { Log(message); }
-        public static void LogWarning(object message) { Console.Out.WriteLine(message); }
+        public static void LogWarning(object message) { Console.Out.WriteLine(message ?? "Null"); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }
-        public static void LogError(object message) { Console.Out.WriteLine(message); }
+        public static void LogError(object message) { Console.Out.WriteLine(message ?? "Null"); }
         public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Console.Out.WriteLine(exception.GetType().FullName + ": " + exception.Message + Environment.NewLine + exception.StackTrace); }
         public static void DrawLine(Vector3 start, Vector3 end) { }

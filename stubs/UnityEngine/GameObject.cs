@@ -1,7 +1,6 @@
 // Stand-in for Unity's GameObject (engine not available here).
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -13,7 +12,6 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -23,7 +21,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return transform_; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return activeSelf_; } }
         public bool activeInHierarchy
         {
@@ -81,7 +78,6 @@ namespace UnityEngine
             }
             return default(T);
         }
-        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var res = new List<T>();
@@ -96,9 +92,6 @@ namespace UnityEngine
         }
 
         // ---- messages ----
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             if (destroyed_ || !activeInHierarchy) return;

@@ -1,6 +1,5 @@
 // Stand-in for Unity's math types: Vector2/3/4, Quaternion, Matrix4x4, Mathf, Rect, Random, LayerMask (engine not available here).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -37,7 +36,7 @@ namespace UnityEngine
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
         public Vector3 normalized { get { return Normalize(this); } }
-        public static Vector3 Normalize(Vector3 v)
+        static Vector3 Normalize(Vector3 v)
         {
             float m = v.magnitude;
             return m > kEpsilon ? v / m : zero;
@@ -217,7 +216,7 @@ namespace UnityEngine
             }
             set { this = Euler(value); }
         }
-        static float Wrap360(float a) { a %= 360f; if (a < 0f) a += 360f; return a >= 360f ? 0f : a; }
+        static float Wrap360(float a) { a %= 360f; if (a < 0f) a += 360f; return a >= 360f ? 0f : a + 0f; }
         public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
@@ -292,7 +291,7 @@ namespace UnityEngine
         float[] m_;
         float[] M { get { if (m_ == null) m_ = new float[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 }; return m_; } }
         public static Matrix4x4 identity { get { return new Matrix4x4(); } }
-        public float this[int row, int col] { get { return M[row * 4 + col]; } set { M[row * 4 + col] = value; } }
+        internal float this[int row, int col] { get { return M[row * 4 + col]; } set { M[row * 4 + col] = value; } }
         public void SetRow(int i, Vector4 v) { this[i, 0] = v.x; this[i, 1] = v.y; this[i, 2] = v.z; this[i, 3] = v.w; }
     }
 

@@ -125,7 +125,7 @@ namespace UnityEngine
         readonly IEnumerator routine_;
         internal bool done_;
         internal int ready_step_;
-        internal float resume_at_ = float.NegativeInfinity;
+        internal double resume_at_ = double.NegativeInfinity;
         internal object wait_;
         List<Coroutine> waiters_;
 
@@ -133,7 +133,7 @@ namespace UnityEngine
 
         internal bool Ready()
         {
-            if (done_ || PlayerLoop.step_ < ready_step_ || Time.time < resume_at_) return false;
+            if (done_ || PlayerLoop.step_ < ready_step_ || Time.time_ < resume_at_) return false;
             if (wait_ is Coroutine) return false;
             if (wait_ is WWW w) return w.isDone;
             if (wait_ is AsyncOperation a) return a.isDone;
@@ -143,7 +143,7 @@ namespace UnityEngine
         internal void Advance()
         {
             wait_ = null;
-            resume_at_ = float.NegativeInfinity;
+            resume_at_ = double.NegativeInfinity;
             bool more;
             try { more = routine_.MoveNext(); }
             catch (Exception ex) { Debug.LogException(ex); more = false; }
@@ -151,7 +151,7 @@ namespace UnityEngine
             if (!more) { Finish(); return; }
             object y = routine_.Current;
             ready_step_ = PlayerLoop.step_ + 1;
-            if (y is WaitForSeconds ws) resume_at_ = Time.time + ws.seconds_;
+            if (y is WaitForSeconds ws) resume_at_ = Time.time_ + ws.seconds_;
             else if (y is IEnumerator nested) y = owner_.StartCoroutine(nested);
             if (y is Coroutine child && !child.done_)
             {

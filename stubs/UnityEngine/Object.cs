@@ -23,11 +23,8 @@ namespace UnityEngine
         public virtual string name { get { return name_; } set { name_ = value; } }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
         public override int GetHashCode() { return id_; }
-        public override bool Equals(object other)
-        {
-            if (other != null && !(other is Object)) return false;
-            return this == (Object)other;
-        }
+        // Same object, or null once destroyed; consistent with GetHashCode.
+        public override bool Equals(object other) { return ReferenceEquals(this, other) || other == null && destroyed_; }
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed_; }
         public static bool operator ==(Object a, Object b)
         {
@@ -39,21 +36,15 @@ namespace UnityEngine
         public static implicit operator bool(Object o) { return !IsNull(o); }
 
         // ---- Instantiate ----
-        public static Object Instantiate(Object original) { return CloneObject(original); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            Object c = CloneObject(original);
-            Transform t = c is GameObject g ? g.transform : c is Component k ? k.transform : null;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return c;
-        }
+        public static Object Instantiate(Object original) { return CloneObject(original, null, Quaternion.identity); }
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return CloneObject(original, position, rotation); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
 
-        static Object CloneObject(Object original)
+        static Object CloneObject(Object original, Vector3? position, Quaternion rotation)
         {
-            if (original is GameObject go) return CloneTree(go).root;
-            if (original is Component comp) return CloneTree(comp.gameObject).Match(comp);
+            if (original is GameObject go) return CloneTree(go, position, rotation).root;
+            if (original is Component comp) return CloneTree(comp.gameObject, position, rotation).Match(comp);
             Object c = (Object)original.MemberwiseClone();
             c.id_ = ++next_id_;
             c.destroyed_ = false;
@@ -69,7 +60,7 @@ namespace UnityEngine
             public Object Match(Object o) { return map.TryGetValue(o, out Object c) ? c : null; }
         }
 
-        static CloneMap CloneTree(GameObject original)
+        static CloneMap CloneTree(GameObject original, Vector3? position, Quaternion rotation)
         {
             var m = new CloneMap();
             PlayerLoop.building_++;
@@ -77,6 +68,11 @@ namespace UnityEngine
             {
                 m.root = CloneNode(original, null, m);
                 m.root.name = original.name + "(Clone)";
+                if (position.HasValue)
+                {
+                    m.root.transform.local_position_ = position.Value;
+                    m.root.transform.local_rotation_ = rotation;
+                }
                 foreach (var kv in m.map)
                     if (kv.Value is Component c && !(c is Transform))
                         RemapFields(c, m.map);
@@ -164,7 +160,7 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t)
         {
             if (IsNull(obj)) return;
-            PlayerLoop.pending_destroys_.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
+            PlayerLoop.pending_destroys_.Add(new KeyValuePair<Object, double>(obj, Time.time_ + t));
         }
         public static void DestroyImmediate(Object obj)
         {
@@ -189,7 +185,7 @@ namespace UnityEngine
             {
                 if (!type.IsInstanceOfType(o)) continue;
                 if (o is GameObject g && !g.activeInHierarchy) continue;
-                if (o is Component c && !c.gameObject.activeInHierarchy) continue;
+                if (o is Component c && (c.game_object_ == null || !c.game_object_.activeInHierarchy)) continue;
                 res.Add(o);
             }
             return res.ToArray();
@@ -210,14 +206,8 @@ namespace UnityEngine
         public override string name { get { return game_object_ != null ? game_object_.name : base.name; } set { if (game_object_ != null) game_object_.name = value; else base.name = value; } }
         internal virtual void ResetClone() { }
         public T GetComponent<T>() { return game_object_.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return game_object_.GetComponent(type); }
         public T GetComponentInChildren<T>() { return game_object_.GetComponentInChildren<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return game_object_.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return game_object_.GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return game_object_.GetComponentsInChildren<T>(includeInactive); }
-        public void SendMessage(string methodName) { game_object_.SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { game_object_.SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { game_object_.SendMessage(methodName, value, options); }
         internal override void DestroyNow()
         {
             if (game_object_ != null) game_object_.components_.Remove(this);

@@ -7,7 +7,7 @@ namespace UnityEngine
     {
         internal static readonly List<MonoBehaviour> behaviours_ = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> coroutines_ = new List<Coroutine>();
-        internal static readonly List<KeyValuePair<Object, float>> pending_destroys_ = new List<KeyValuePair<Object, float>>();
+        internal static readonly List<KeyValuePair<Object, double>> pending_destroys_ = new List<KeyValuePair<Object, double>>();
         internal static int building_;
         internal static int step_;
 
@@ -16,8 +16,8 @@ namespace UnityEngine
             step_++;
             Time.unscaledDeltaTime = deltaTime;
             Time.deltaTime = deltaTime * Time.timeScale;
-            Time.time += Time.deltaTime;
-            Time.realtimeSinceStartup += deltaTime;
+            Time.time_ += Time.deltaTime;
+            Time.realtime_ += deltaTime;
             behaviours_.RemoveAll(b => b.destroyed_);
             MonoBehaviour[] all = behaviours_.ToArray();
             foreach (MonoBehaviour b in all)
@@ -34,7 +34,7 @@ namespace UnityEngine
                 if (b.live_ && b.started_ && !b.destroyed_) MonoBehaviour.Call(b, "LateUpdate");
             while (true)
             {
-                int i = pending_destroys_.FindIndex(p => p.Value <= Time.time);
+                int i = pending_destroys_.FindIndex(p => p.Value <= Time.time_);
                 if (i < 0) break;
                 Object o = pending_destroys_[i].Key;
                 pending_destroys_.RemoveAt(i);
@@ -73,10 +73,11 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float time { get; internal set; }
+        internal static double time_, realtime_;
+        public static float time { get { return (float)time_; } }
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float realtimeSinceStartup { get; internal set; }
+        public static float realtimeSinceStartup { get { return (float)realtime_; } }
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;

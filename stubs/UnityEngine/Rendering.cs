@@ -1,6 +1,5 @@
 // Stand-in for Unity's rendering, physics and effect classes: plain state holders that draw nothing (engine not available here).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -74,11 +73,6 @@ namespace UnityEngine
             var l = new Vector3((v.x * 2f - 1f) * w, (v.y * 2f - 1f) * h, v.z);
             return transform.position + transform.rotation * l;
         }
-        public Vector3 WorldToScreenPoint(Vector3 p)
-        {
-            Vector3 v = WorldToViewportPoint(p);
-            return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
-        }
         public Vector3 ScreenToWorldPoint(Vector3 s)
         {
             return ViewportToWorldPoint(new Vector3(s.x / Screen.width, s.y / Screen.height, s.z));
@@ -96,36 +90,15 @@ namespace UnityEngine
         public LightShadows shadows = LightShadows.None;
     }
 
-    public class Shader : Object
-    {
-        public static Shader Find(string name)
-        {
-            foreach (Object o in Object.FindAll(typeof(Shader))) if (o.name == name) return (Shader)o;
-            return new Shader { name = name };
-        }
-    }
+    public class Shader : Object { }
 
     public class Material : Object
     {
-        readonly Dictionary<string, object> props_ = new Dictionary<string, object>();
         public Shader shader;
         public string[] shaderKeywords = new string[0];
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { name = source.name; CopyPropertiesFromMaterial(source); shader = source.shader; }
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public void CopyPropertiesFromMaterial(Material mat)
-        {
-            props_.Clear();
-            foreach (var kv in mat.props_) props_[kv.Key] = kv.Value;
-            shaderKeywords = (string[])mat.shaderKeywords.Clone();
-        }
-        public void SetFloat(string n, float v) { props_[n] = v; }
-        public float GetFloat(string n) { return props_.TryGetValue(n, out object v) && v is float f ? f : 0f; }
-        public void SetColor(string n, Color v) { props_[n] = v; }
-        public Color GetColor(string n) { return props_.TryGetValue(n, out object v) && v is Color c ? c : Color.white; }
-        public void SetTexture(string n, Texture v) { props_[n] = v; }
-        public Texture GetTexture(string n) { return props_.TryGetValue(n, out object v) ? v as Texture : null; }
+        // The scripts set no material property here; what there is to copy are the keywords.
+        public void CopyPropertiesFromMaterial(Material mat) { shaderKeywords = (string[])mat.shaderKeywords.Clone(); }
     }
 
     public class Texture : Object
@@ -134,14 +107,11 @@ namespace UnityEngine
         public virtual int height { get; set; }
     }
 
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { ARGB32 = 5 }
 
     public sealed class Texture2D : Texture
     {
-        internal byte[] image_bytes_;
-        public TextureFormat format;
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap) { this.width = width; this.height = height; this.format = format; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap) { this.width = width; this.height = height; }
     }
 
     public sealed class Mesh : Object { }
@@ -150,12 +120,7 @@ namespace UnityEngine
 
     public sealed class ParticleSystem : Component
     {
-        bool playing_ = true;
         public bool enableEmission = true;
-        public bool isPlaying { get { return playing_; } }
-        public void Play() { playing_ = true; }
-        public void Stop() { playing_ = false; }
-        public void Clear() { }
     }
 
     public class Collider : Component

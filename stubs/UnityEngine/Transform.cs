@@ -1,5 +1,4 @@
 // Stand-in for Unity's Transform: parent/children hierarchy with local and world position, rotation and scale (engine not available here).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine

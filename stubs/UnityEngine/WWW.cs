@@ -40,7 +40,7 @@ namespace UnityEngine
         }
         public byte[] bytes { get { return task_.Status == TaskStatus.RanToCompletion ? task_.Result : new byte[0]; } }
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
-        public void LoadImageIntoTexture(Texture2D tex) { if (error == null && isDone) tex.image_bytes_ = bytes; }
+        public void LoadImageIntoTexture(Texture2D tex) { } // nothing is drawn here
         public void Dispose() { }
     }
 }

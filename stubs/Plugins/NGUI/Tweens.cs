@@ -100,7 +100,7 @@ public abstract class UITweener : IgnoreTimeScale
             Sample(factor_);
             return;
         }
-        factor_ = Mathf.Clamp01(factor_);
+        factor_ = direction_ > 0f ? 1f : 0f;
         Sample(factor_);
         if (onFinished != null)
         {
