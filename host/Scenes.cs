@@ -38,7 +38,7 @@ public static class Scenes
 			achievements[i].google_id_ = "google_" + id;
 			achievements[i].amazon_id_ = "amazon_" + id;
 			achievements[i].pic_id_ = "achievement_" + id;
-			achievements[i].big_img_ = new Texture2D(1, 1);
+			achievements[i].big_img_ = new Texture2D(1, 1, TextureFormat.ARGB32, false);
 			Resources.Register("Achievements/" + id, achievements[i]);
 		}
 
