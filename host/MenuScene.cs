@@ -4,8 +4,11 @@ using UnityEngine;
 public static class MenuScene
 {
 	static readonly Vector3 out_ = new Vector3(-1000, 0, 0);
+	// the menu's text colour: NationEntry and ButtonSelector take it as their unselected colour
+	static readonly Color blue_ = new Color(1f / 255f, 170f / 255f, 225f / 255f);
 
 	//---------------------------------------------------------------------
+	// ui_root is no longer used (the message box lives in rider setup); kept while Scenes.cs passes it
 	public static SkiMenuSceneState Create(Transform parent, Transform ui_root)
 	{
 		SkiMenuSceneState menu = Build.Add<SkiMenuSceneState>("MenuScene", parent);
@@ -21,10 +24,19 @@ public static class MenuScene
 		}
 		menu.intro_slide_show_ = intro;
 
+		// the message box's sounds, beside the effect clips SoundTools has
+		SoundTools sound = Object.FindObjectOfType(typeof(SoundTools)) as SoundTools;
+		System.Collections.Generic.List<AudioClip> clips = new System.Collections.Generic.List<AudioClip>(sound.clips_ ?? new AudioClip[0]);
+		foreach (string clip in new string[] { "reward", "medal", "add_trick_base" })
+		{
+			clips.Add(new AudioClip { name = clip });
+		}
+		sound.clips_ = clips.ToArray();
+
 		states.switch_object_ = buildMainMenu(menu).transform;
 		buildAbout(menu);
 		buildOptions(menu);
-		buildRiderSetup(menu, ui_root);
+		buildRiderSetup(menu);
 		return menu;
 	}
 
@@ -46,6 +58,7 @@ public static class MenuScene
 		entry.bg_ = Build.Sprite("NationBg", entry.transform, "nation_bg");
 		entry.flag_ = Build.Sprite("NationFlag", entry.transform, string.Empty);
 		entry.label_ = Build.Label("NationName", entry.transform, string.Empty);
+		entry.label_.color = blue_;
 		picker.nation_prefab_ = new NationEntry[] { entry };
 		picker.button_ = Build.Panel("NationConfirmPanel", picker.transform, new Vector3(200, 0, 0), new Vector3(530, 0, 0));
 		Build.Button("NationConfirm", picker.button_.transform, main_menu.gameObject, "onNationPicked", "OK");
@@ -91,24 +104,33 @@ public static class MenuScene
 	}
 
 	//---------------------------------------------------------------------
-	static void buildRiderSetup(SkiMenuSceneState menu, Transform ui_root)
+	static void buildRiderSetup(SkiMenuSceneState menu)
 	{
 		RiderSetupState rider = Build.Add<RiderSetupState>("RiderSetup", menu.transform);
 		ExclusiveChild tabs = rider.gameObject.AddComponent<ExclusiveChild>();
-		rider.message_box_connect_ = buildMessageBox(ui_root);
+		// the message box lives in rider setup: it hides with it and shows again with it (MessageBox.isVisible)
+		rider.message_box_connect_ = buildMessageBox(rider.transform);
 
-		rider.mover_ = new PositionTweenedObject[] { Build.Panel("RiderButtons", rider.transform, out_, Vector3.zero) };
-		Transform buttons = rider.mover_[0].transform;
-		rider.mover_[0].gameObject.SetActive(true);
+		// tabs and buttons stay over every page; the rewards page slides the buttons in (out while a reward message is up)
+		// and rider setup slides them out before leaving
+		Transform rider_tabs = Build.Obj("RiderTabs", rider.transform).transform;
+		PositionTweenedObject rider_buttons = Build.Panel("RiderButtons", rider.transform, out_, Vector3.zero);
+		tabs.always_on_top_ = new Transform[] { rider_tabs, rider_buttons.transform, rider.message_box_connect_.transform };
+		Transform buttons = rider_buttons.transform;
 		rider.buttons_ = new ButtonSelector[] {
-			tab("RewardsTab", buttons, rider.gameObject, "moveToProgressRewards"),
-			tab("RankingTab", buttons, rider.gameObject, "moveToProgressRanking"),
-			tab("MedalsTab", buttons, rider.gameObject, "moveToProgressMedals") };
+			tab("RewardsTab", rider_tabs, rider.gameObject, "moveToProgressRewards"),
+			tab("RankingTab", rider_tabs, rider.gameObject, "moveToProgressRanking"),
+			tab("MedalsTab", rider_tabs, rider.gameObject, "moveToProgressMedals") };
 		Build.Button("Race", buttons, menu.gameObject, "moveToGameScene", "MENU_RIDER_PLAY");
 		rider.tutorial_bt_ = Build.Button("Tutorial", buttons, menu.gameObject, "moveToTutorial", "MENU_RIDER_TUTORIAL").gameObject;
 		Build.Button("RiderBack", buttons, menu.gameObject, "moveToMainMenuState", "MENU_BACK");
 
-		tabs.switch_object_ = buildRewards(rider).transform;
+		ProgressRewardsState rewards = buildRewards(rider);
+		tabs.switch_object_ = rewards.transform;
+		rewards.mover_ = new PositionTweenedObject[] { rider_buttons, rewards.mover_[0] };
+		rider.mover_ = rewards.mover_;
+		// all pages start active, as in the scene file: their Awake (the Leaderboard's callbacks) runs when rider setup
+		// first opens, then ExclusiveChild shows only the rewards page
 		buildRanking(rider);
 		buildMedals(rider);
 		rider.gameObject.SetActive(false);
@@ -118,13 +140,14 @@ public static class MenuScene
 	{
 		UIButtonMessage button = Build.Button(name, parent, target, function_name, name);
 		Build.Sprite(name + "Bg", button.transform, "tab");
+		button.gameObject.GetComponentInChildren<UILabel>(true).color = blue_;
 		return button.gameObject.AddComponent<ButtonSelector>();
 	}
 
 	//---------------------------------------------------------------------
-	static MessageBox buildMessageBox(Transform ui_root)
+	static MessageBox buildMessageBox(Transform parent)
 	{
-		MessageBox box = Build.Add<MessageBox>("MessageBox", ui_root);
+		MessageBox box = Build.Add<MessageBox>("MessageBox", parent);
 		box.gameObject.layer = Build.message_box_layer_;
 		box.contentNotification = Build.Obj("Notification", box.transform);
 		box.labelNotificationTop = Build.Label("NotificationTop", box.contentNotification.transform, string.Empty);
@@ -144,6 +167,7 @@ public static class MenuScene
 		box.medal_alpha_ = box.contentMedal.AddComponent<TweenAlpha>();
 		box.shared_elements_ = Build.Obj("RewardOk", box.transform);
 		Build.Button("RewardOkButton", box.shared_elements_.transform, box.gameObject, "onButtonOK", "ok1");
+		box.gameObject.SetActive(false);
 		return box;
 	}
 
@@ -199,7 +223,6 @@ public static class MenuScene
 			tab("CountryBoard", ranking.transform, ranking.gameObject, "moveToLocal"),
 			tab("GlobalBoard", ranking.transform, ranking.gameObject, "moveToGlobal"),
 			tab("FriendsBoard", ranking.transform, ranking.gameObject, "moveToFriends") };
-		ranking.gameObject.SetActive(false);
 	}
 
 	static void buildMedals(RiderSetupState rider)
@@ -211,6 +234,5 @@ public static class MenuScene
 		{
 			medals.ranking_entries_.Add(rankingEntry(places[i], medals.transform));
 		}
-		medals.gameObject.SetActive(false);
 	}
 }

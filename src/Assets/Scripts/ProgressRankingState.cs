@@ -216,17 +216,19 @@ public class ProgressRankingState : CustomMonoBehaviour
             }
             else
             {
-                for (int i = 0; i < userList.Count; ++i)
+                for (int i = 0; i <= userList.Count; ++i)
                 {
-                    if (userList[i].scoreValue < UserScore.scoreValue)
+                    if (i == userList.Count || userList[i].scoreValue < UserScore.scoreValue)
                     {
                         for (int j = i - 1; j >= 0; --j)
                         {
-                            list.Add(userList[i]);
+                            list.Insert(0, userList[j]);
                             if (list.Count >= 9)
                                 break;
                         }
                     }
+                    else
+                        continue;
 
                     user_entry_index = list.Count;
                     list.Add(UserScore);

@@ -45,7 +45,7 @@ public class TutorialBox : CustomMonoBehaviour
 
 		if (ui_camera_ != null)
 		{
-			ui_camera_.eventReceiverMask = 1 << ngui_layer_;
+			ui_camera_.eventReceiverMask = (1 << ngui_layer_) | (1 << ngui_messagebox_layer_);
 			ChangeButtonLayer(false);
 		}
 
