@@ -12,10 +12,11 @@ public static class AGSClient
 
 	static bool ready_;
 
-	// Signs the local player in; ServiceReadyEvent comes on a later frame.
+	// Signs the local player in (not ready until then, as in a new run of the game); ServiceReadyEvent comes on a later frame.
 	public static void Init(bool enableLogging, bool supportsAchievements, bool supportsLeaderboards)
 	{
 		Debug.Log("AGSClient: Init (achievements " + supportsAchievements + ", leaderboards " + supportsLeaderboards + ")");
+		ready_ = false;
 		AGSDispatcher.Later(() =>
 		{
 			ready_ = true;

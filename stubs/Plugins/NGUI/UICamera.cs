@@ -13,7 +13,8 @@ public class UICamera : MonoBehaviour
     protected void OnEnable() { active_.Add(this); }
     protected void OnDisable() { active_.Remove(this); }
 
-    // Host-facing: delivers an NGUI event to go when an active UICamera's mask takes go's layer (or there is no UICamera).
+    // Host-facing: delivers an NGUI event to go when an active UICamera's mask takes go's layer (or there is no UICamera)
+    // and go's collider, if it has one, is enabled.
     public static bool Notify(GameObject go, string funcName, object obj)
     {
         if (go == null)
@@ -22,6 +23,12 @@ public class UICamera : MonoBehaviour
         }
         active_.RemoveAll(cam => cam == null);
         if (active_.Count > 0 && !active_.Exists(cam => (cam.eventReceiverMask.value & (1 << go.layer)) != 0))
+        {
+            return false;
+        }
+        // a widget whose collider is disabled cannot be hit
+        Collider collider = go.GetComponent<Collider>();
+        if (collider != null && !collider.enabled)
         {
             return false;
         }

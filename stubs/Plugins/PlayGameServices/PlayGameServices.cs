@@ -13,10 +13,11 @@ public static class PlayGameServices
 
 	static List<string> Unlocked() { return File.Exists(FilePath) ? File.ReadAllLines(FilePath).Where(l => l.Length > 0).ToList() : new List<string>(); }
 
-	// Nothing is licensed here: the licence check made at start always fails.
+	// Starts signed out, as a new run of the game does; nothing is licensed here: the licence check made at start always fails.
 	public static void init(string clientId, bool requestAppStateScope, bool fetchMetadataAfterAuthentication, bool pauseUnityWhileShowingFullScreenViews)
 	{
 		Debug.Log("PlayGameServices: init " + clientId);
+		signed_in_ = false;
 		GPGManager.Later(GPGManager.RaiseLicenseCheckFailed);
 	}
 

@@ -72,7 +72,7 @@ public class SkiResultState : CustomMonoBehaviour
             endrace_animation_queue_.setParamValue(
                 ComponentSingleton<SkiRaceGameScene>.Instance.ski_controller_.animation_controller_, 1 );
 
-        for( int i = 1; i < friend_rankings_.Length; ++i ) {
+        for( int i = 1; i < friend_rankings_.Length && friend_rankings_[i] != null; ++i ) {
             Destroy( friend_rankings_[i].gameObject );
             friend_rankings_[i] = null;
         }

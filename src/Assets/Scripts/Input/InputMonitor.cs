@@ -365,9 +365,9 @@ public class InputMonitor : MonoBehaviour
 						{
 							current_pos = Input.mousePosition;
 						}
-						else if(Input.touchCount > j)
+						else if(System.Array.Exists(Input.touches, t => t.fingerId == j))
 						{
-							current_pos = Input.touches[j].position;
+							current_pos = System.Array.Find(Input.touches, t => t.fingerId == j).position;
 						}
 						else
 						{

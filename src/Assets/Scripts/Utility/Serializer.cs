@@ -60,7 +60,7 @@ public class Serializer : MonoBehaviour
         try
         {
             f.Serialize(s, obj);
-            bytes = s.GetBuffer();
+            bytes = s.ToArray();
         }
         catch (SerializationException e)
         {

@@ -55,11 +55,13 @@ public class AndroidPlatform : PlatformImpl
 	private void authenticationSucceededEvent(string param)
 	{
 		StaticDbg.__LOG( "authenticationSucceededEvent: " + param );
+		if (callback_ != null) callback_(true);
 	}
 	
 	private void authenticationFailedEvent(string error)
 	{
 		StaticDbg.__LOG( "authenticationFailedEvent: " + error );
+		if (callback_ != null) callback_(false);
 	}
 	
 	private void licenseCheckFailedEvent()

@@ -307,7 +307,7 @@ public class RaceProgress
         List<RaceProgressEntry> _list = new List<RaceProgressEntry>();
         for( int i = 0; i < feature_ids.Length; ++i )
         {
-            _list.AddRange( getAllEntriesForFeatureID( feature_ids[ i ] ) );
+            _list.AddRange( getAllEntriesForFeatureID( feature_ids[ i ] ) ?? new RaceProgressEntry[ 0 ] );
         }
 
         return _list;
