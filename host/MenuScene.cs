@@ -24,15 +24,6 @@ public static class MenuScene
 		}
 		menu.intro_slide_show_ = intro;
 
-		// the message box's sounds, beside the effect clips SoundTools has
-		SoundTools sound = Object.FindObjectOfType(typeof(SoundTools)) as SoundTools;
-		System.Collections.Generic.List<AudioClip> clips = new System.Collections.Generic.List<AudioClip>(sound.clips_ ?? new AudioClip[0]);
-		foreach (string clip in new string[] { "reward", "medal", "add_trick_base" })
-		{
-			clips.Add(new AudioClip { name = clip });
-		}
-		sound.clips_ = clips.ToArray();
-
 		states.switch_object_ = buildMainMenu(menu).transform;
 		buildAbout(menu);
 		buildOptions(menu);

@@ -32,12 +32,15 @@ public static class Player
 	}
 
 	//---------------------------------------------------------------------
-	// the active object of that name, or null
+	// the active object of that name, or null; PARENT/NAME (as show prints it) picks among objects of one name
 	public static GameObject Find(string name)
 	{
+		int slash = name.LastIndexOf('/');
+		string parent = slash > 0 ? name.Substring(0, slash) : null;
+		name = name.Substring(slash + 1);
 		foreach (GameObject go in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
 		{
-			if (go.name == name && go.activeInHierarchy)
+			if (go.name == name && go.activeInHierarchy && (parent == null || (go.transform.parent && go.transform.parent.name == parent)))
 			{
 				return go;
 			}

@@ -108,10 +108,19 @@ public static class Scenes
 	// scene 1: QuavitecMain switches between the menu scene and the race scene
 	static void BuildMain()
 	{
+		// the effect clips, named as the scripts play them (blank placeholders), and the music
 		GameObject sound = Build.Obj("Sound", null);
-		sound.AddComponent<SoundTools>();
+		string clips = "start_race add_trick add_trick_base camera default_button medal reward momentum_cool momentum_yours percent perfect crowd_massive_oneshot";
+		foreach (string crowd in new string[] { "clapping", "cheering", "wondering", "booing" })
+		{
+			clips += string.Format(" crowd_{0}_small crowd_{0}_med crowd_{0}_big", crowd);
+		}
+		sound.AddComponent<SoundTools>().clips_ = Array.ConvertAll(clips.Split(' '), name => new AudioClip { name = name, length = 1f });
 		sound.AddComponent<AudioMixer>();
-		sound.AddComponent<JukeboxPlayer>();
+		JukeboxPlayer jukebox = sound.AddComponent<JukeboxPlayer>();
+		jukebox.music_source_ = Build.Add<AudioSource>("Music", sound.transform);
+		jukebox.music_source_.clip = new AudioClip { name = "music" };
+		jukebox.music_source_.loop = true;
 		sound.AddComponent<MomentumSoundController>();
 		Build.Add<Leaderboard>("Leaderboard", null);
 		Build.Add<EndSceneSetup>("EndScene", null);

@@ -12,6 +12,8 @@ public static class Game
 	{
 		data_path = data_path ?? Path.Combine(Path.GetTempPath(), "quavitec-test-" + Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("QUAVITEC_DATA_PATH", data_path);
+		Time.timeScale = 1;
+		Input.SetTouches();
 		Player.Boot();
 		Player.Wait(3);
 		return data_path;

@@ -58,8 +58,8 @@ public class RaceTests
 	// the trick bar clones its buttons, all named alike: a button is told by its slot (TrickSlot1..5)
 	static void clickTrick(int slot)
 	{
-		Assert.True(UICamera.Notify(Player.Find("TrickSlot" + slot).transform.GetChild(0).gameObject, "OnClick", null));
-		Player.Wait(0);
+		Assert.NotNull(Player.Find("TrickSlot" + slot + "/TrickButton(Clone)"));
+		Player.Execute("click TrickSlot" + slot + "/TrickButton(Clone)");
 	}
 
 	static string text(string name)

@@ -39,19 +39,6 @@ public class UtilityTests
 		return log.ToString();
 	}
 
-	// the momentum and crowd clips the inspector gives SoundTools, beside those the scene has
-	static void Clips()
-	{
-		List<AudioClip> all = new List<AudioClip>(SoundTools.Instance.clips_ ?? new AudioClip[0]);
-		string clips = "percent perfect momentum_cool momentum_yours camera";
-		foreach (string crowd in new[] { "clapping", "cheering", "wondering", "booing" })
-		{
-			clips += string.Format(" crowd_{0}_small crowd_{0}_med crowd_{0}_big", crowd);
-		}
-		all.AddRange(System.Array.ConvertAll(clips.Split(' '), n => new AudioClip { name = n }));
-		SoundTools.Instance.clips_ = all.ToArray();
-	}
-
 	class Listener : SkiStateNotificationInterface
 	{
 		public string got_ = "";
@@ -79,7 +66,6 @@ public class UtilityTests
 			Player.Execute("click " + click);
 			Player.Wait(2);
 		}
-		Clips();
 		SkiEffects fx = Game.Find<SkiEffects>("Skier");
 		ParticleController p = fx.GetComponent<ParticleController>();
 		Listener listener = fx.gameObject.AddComponent<Listener>();
@@ -266,7 +252,6 @@ public class UtilityTests
 	public void MomentumCrowdAndStingersFollowTheLevelAndTheCounters()
 	{
 		Game.Start();
-		Clips();
 		MomentumSoundController momentum = MomentumSoundController.Instance;
 		// as SkiPlayingState starts a race, then SpeedControlBar reports each evaluation: points, then the momentum level
 		System.Func<float, MomentumSoundLevel, string> trick = (points, level) => Log(() => { momentum.triggerEvaluationSound(points); momentum.setEvaluation(level); });

@@ -40,7 +40,7 @@ public static class AGSAchievementsClient
 	// Keeps the highest progress reported; the succeeded (or, before the service is ready, failed) event comes on a later frame.
 	public static void UpdateAchievementProgress(string achievementId, float progress)
 	{
-		AGSDispatcher.Later(() =>
+		PluginCallbacks.Later(() =>
 		{
 			if (!AGSClient.IsServiceReady())
 			{
@@ -59,7 +59,7 @@ public static class AGSAchievementsClient
 	// Answers the achievements reported so far, on a later frame.
 	public static void RequestAchievements()
 	{
-		AGSDispatcher.Later(() =>
+		PluginCallbacks.Later(() =>
 		{
 			if (!AGSClient.IsServiceReady())
 			{

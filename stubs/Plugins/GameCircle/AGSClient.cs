@@ -17,7 +17,7 @@ public static class AGSClient
 	{
 		Debug.Log("AGSClient: Init (achievements " + supportsAchievements + ", leaderboards " + supportsLeaderboards + ")");
 		ready_ = false;
-		AGSDispatcher.Later(() =>
+		PluginCallbacks.Later(() =>
 		{
 			ready_ = true;
 			ServiceReadyEvent?.Invoke();
@@ -25,38 +25,4 @@ public static class AGSClient
 	}
 
 	public static bool IsServiceReady() { return ready_; }
-}
-
-// Runs GameCircle's answers from Update on a later frame, never inside the calling method.
-internal class AGSDispatcher : MonoBehaviour
-{
-	static readonly List<KeyValuePair<int, Action>> pending_ = new List<KeyValuePair<int, Action>>();
-	static AGSDispatcher instance_;
-
-	internal static void Later(Action action)
-	{
-		if (instance_ == null)
-		{
-			instance_ = new GameObject("GameCircleDispatcher").AddComponent<AGSDispatcher>();
-		}
-		pending_.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
-	}
-
-	void Update()
-	{
-		int frame = Time.frameCount;
-		List<KeyValuePair<int, Action>> due = pending_.FindAll(p => p.Key < frame);
-		pending_.RemoveAll(p => p.Key < frame);
-		foreach (KeyValuePair<int, Action> p in due)
-		{
-			try
-			{
-				p.Value();
-			}
-			catch (Exception e)
-			{
-				Debug.LogError(e.ToString());
-			}
-		}
-	}
 }

@@ -14,13 +14,13 @@ namespace OpenKit
 		// Page 1 = ranks 1..25, sorted by rank.
 		public void GetGlobalScores(int page, Action<List<OKScore>, OKException> callback)
 		{
-			OKDispatcher.Later(() => callback(OKStore.Ranked(LeaderboardID).Skip((page - 1) * page_size_).Take(page_size_).ToList(), null));
+			PluginCallbacks.Later(() => callback(OKStore.Ranked(LeaderboardID).Skip((page - 1) * page_size_).Take(page_size_).ToList(), null));
 		}
 
 		// Every other user's best on this board, with the global rank, sorted by rank.
 		public void GetFacebookFriendsScores(Action<List<OKScore>, OKException> callback)
 		{
-			OKDispatcher.Later(() =>
+			PluginCallbacks.Later(() =>
 			{
 				OKUser current = OKStore.CurrentUser();
 				if (current == null)
@@ -35,7 +35,7 @@ namespace OpenKit
 		// The signed-in user's best with its rank; null when the user has no score on this board.
 		public void GetUsersTopScore(Action<OKScore, OKException> callback)
 		{
-			OKDispatcher.Later(() =>
+			PluginCallbacks.Later(() =>
 			{
 				OKUser current = OKStore.CurrentUser();
 				if (current == null)

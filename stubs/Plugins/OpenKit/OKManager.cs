@@ -19,7 +19,7 @@ namespace OpenKit
 		// Signs the current user in (remembered in the store) and calls the dismiss callback on a later frame.
 		public static void ShowLoginToOpenKitWithDismissCallback(Action dismissCallback)
 		{
-			OKDispatcher.Later(() =>
+			PluginCallbacks.Later(() =>
 			{
 				OKStore.SignIn();
 				if (dismissCallback != null)
@@ -46,7 +46,7 @@ namespace OpenKit
 		// Friends are every other user in the store.
 		public static void GetFacebookFriendsList(Action<List<string>, OKException> callback)
 		{
-			OKDispatcher.Later(() =>
+			PluginCallbacks.Later(() =>
 			{
 				if (OKStore.CurrentUser() == null)
 				{
@@ -71,7 +71,7 @@ namespace OpenKit
 
 		public void submitAchievementScore(Action<bool, string> callback)
 		{
-			OKDispatcher.Later(() =>
+			PluginCallbacks.Later(() =>
 			{
 				bool signed_in = OKStore.CurrentUser() != null;
 				Debug.Log("OpenKit: achievement " + achievement_id_ + " progress " + progress_ + (signed_in ? " submitted" : " not submitted: no user"));

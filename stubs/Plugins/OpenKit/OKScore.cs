@@ -39,7 +39,7 @@ namespace OpenKit
 		// Stores the score for the signed-in user (a lower one does not replace the user's best); answers on a later frame.
 		public void SubmitScoreNatively(Action<bool, string> callback)
 		{
-			OKDispatcher.Later(() =>
+			PluginCallbacks.Later(() =>
 			{
 				OKUser current = OKStore.CurrentUser();
 				if (current == null)

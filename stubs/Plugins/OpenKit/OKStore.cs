@@ -102,38 +102,4 @@ namespace OpenKit
 			return Read().Where(l => l[0] == "login" || l[0] == "score").Select(l => l[0] == "login" ? l[1] : l[2]).Where(u => u != id).Distinct().ToList();
 		}
 	}
-
-	// Runs the service's answers from Update on a later frame, never inside the calling method.
-	internal class OKDispatcher : MonoBehaviour
-	{
-		static readonly List<KeyValuePair<int, Action>> pending_ = new List<KeyValuePair<int, Action>>();
-		static OKDispatcher instance_;
-
-		internal static void Later(Action action)
-		{
-			if (instance_ == null)
-			{
-				instance_ = new GameObject("OpenKitDispatcher").AddComponent<OKDispatcher>();
-			}
-			pending_.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
-		}
-
-		void Update()
-		{
-			int frame = Time.frameCount;
-			List<KeyValuePair<int, Action>> due = pending_.FindAll(p => p.Key < frame);
-			pending_.RemoveAll(p => p.Key < frame);
-			foreach (KeyValuePair<int, Action> p in due)
-			{
-				try
-				{
-					p.Value();
-				}
-				catch (Exception e)
-				{
-					Debug.LogError(e.ToString());
-				}
-			}
-		}
-	}
 }

@@ -1,6 +1,5 @@
-// Stand-in for Google Play Games' GPGManager (plug-in not available here): its events, raised from Update on a later frame.
+// Stand-in for Google Play Games' GPGManager (plug-in not available here): its events, raised on a later frame.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 #pragma warning disable 67 // events the game listens to that this stand-in never has cause to raise
@@ -21,38 +20,8 @@ public class GPGManager : MonoBehaviour
 	public static event Action<string> revealAchievementSucceededEvent;
 #pragma warning restore 67
 
-	static readonly List<KeyValuePair<int, Action>> pending_ = new List<KeyValuePair<int, Action>>();
-	static GPGManager instance_;
-
-	internal static void Later(Action action)
-	{
-		if (instance_ == null)
-		{
-			instance_ = new GameObject("GPGManager").AddComponent<GPGManager>();
-		}
-		pending_.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
-	}
-
 	internal static void RaiseAuthenticationSucceeded(string player) { authenticationSucceededEvent?.Invoke(player); }
 	internal static void RaiseLicenseCheckFailed() { licenseCheckFailedEvent?.Invoke(); }
 	internal static void RaiseUnlockAchievementFailed(string id, string error) { unlockAchievementFailedEvent?.Invoke(id, error); }
 	internal static void RaiseUnlockAchievementSucceeded(string id, bool newly) { unlockAchievementSucceededEvent?.Invoke(id, newly); }
-
-	void Update()
-	{
-		int frame = Time.frameCount;
-		List<KeyValuePair<int, Action>> due = pending_.FindAll(p => p.Key < frame);
-		pending_.RemoveAll(p => p.Key < frame);
-		foreach (KeyValuePair<int, Action> p in due)
-		{
-			try
-			{
-				p.Value();
-			}
-			catch (Exception e)
-			{
-				Debug.LogError(e.ToString());
-			}
-		}
-	}
 }

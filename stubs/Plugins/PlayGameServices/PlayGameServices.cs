@@ -18,13 +18,13 @@ public static class PlayGameServices
 	{
 		Debug.Log("PlayGameServices: init " + clientId);
 		signed_in_ = false;
-		GPGManager.Later(GPGManager.RaiseLicenseCheckFailed);
+		PluginCallbacks.Later(GPGManager.RaiseLicenseCheckFailed);
 	}
 
 	// Signs the local player in; the success event comes on a later frame.
 	public static void authenticate()
 	{
-		GPGManager.Later(() =>
+		PluginCallbacks.Later(() =>
 		{
 			signed_in_ = true;
 			GPGManager.RaiseAuthenticationSucceeded("LocalPlayer");
@@ -36,7 +36,7 @@ public static class PlayGameServices
 	// Keeps the unlock; the succeeded (or, when not signed in, failed) event comes on a later frame.
 	public static void unlockAchievement(string achievementId, bool showsCompletionNotification)
 	{
-		GPGManager.Later(() =>
+		PluginCallbacks.Later(() =>
 		{
 			if (!signed_in_)
 			{
