@@ -32,15 +32,20 @@ public static class Player
 	}
 
 	//---------------------------------------------------------------------
-	// the active object of that name, or null; PARENT/NAME (as show prints it) picks among objects of one name
+	// the active object of that name, or null; a path's end (PARENT/NAME, as show prints it) picks among objects of one name
 	public static GameObject Find(string name)
 	{
-		int slash = name.LastIndexOf('/');
-		string parent = slash > 0 ? name.Substring(0, slash) : null;
-		name = name.Substring(slash + 1);
+		string[] parts = name.Split('/');
 		foreach (GameObject go in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
 		{
-			if (go.name == name && go.activeInHierarchy && (parent == null || (go.transform.parent && go.transform.parent.name == parent)))
+			Transform t = go.transform;
+			int i = parts.Length - 1;
+			while (i >= 0 && t && t.name == parts[i])
+			{
+				t = t.parent;
+				--i;
+			}
+			if (i < 0 && go.activeInHierarchy)
 			{
 				return go;
 			}
@@ -73,10 +78,16 @@ public static class Player
 		return lines;
 	}
 
+	// the widget's object with its parent and grandparent
 	static string path(Component widget)
 	{
-		Transform parent = widget.transform.parent;
-		return parent ? parent.name + "/" + widget.name : widget.name;
+		string path = widget.name;
+		Transform t = widget.transform.parent;
+		for (int i = 0; i < 2 && t; ++i, t = t.parent)
+		{
+			path = t.name + "/" + path;
+		}
+		return path;
 	}
 
 	//---------------------------------------------------------------------
