@@ -38,7 +38,7 @@ public static class MenuScene
 
 		main_menu.nation_picker_ = Build.Panel("NationPickerPanel", main_menu.transform, out_, Vector3.zero);
 		NationPicker picker = main_menu.nation_picker_.gameObject.AddComponent<NationPicker>();
-		Build.Label("NationTitle", picker.transform, "MENU_NATION_TITLE");
+		Build.Label("NationTitle", picker.transform, "Pick your nation");
 		picker.panel_ = Build.Add<UIDraggablePanel>("NationList", picker.transform);
 		picker.panel_.gameObject.AddComponent<UIPanel>();
 		Transform container = Build.Obj("Nations", picker.panel_.transform).transform;
@@ -56,10 +56,10 @@ public static class MenuScene
 
 		main_menu.buttons_ = Build.Panel("MenuButtons", main_menu.transform, out_, Vector3.zero);
 		Transform buttons = main_menu.buttons_.transform;
-		Build.Button("Play", buttons, menu.gameObject, "moveToRiderSetupState", "MENU_MAIN_PLAY");
-		Build.Button("Options", buttons, menu.gameObject, "moveToOptionsState", "MENU_MAIN_OPTIONS");
-		Build.Button("About", buttons, menu.gameObject, "moveToAboutQuavitecState", "MENU_MAIN_ABOUT");
-		Build.Button("Website", buttons, menu.gameObject, "moveToWebsite", "MENU_MAIN_WEB");
+		Build.Button("Play", buttons, menu.gameObject, "moveToRiderSetupState", "Play");
+		Build.Button("Options", buttons, menu.gameObject, "moveToOptionsState", "Options");
+		Build.Button("About", buttons, menu.gameObject, "moveToAboutQuavitecState", "About");
+		Build.Button("Website", buttons, menu.gameObject, "moveToWebsite", "Website");
 		return main_menu;
 	}
 
@@ -69,12 +69,12 @@ public static class MenuScene
 		AboutQuavitecState about = Build.Add<AboutQuavitecState>("AboutScreen", menu.transform);
 		about.moving_panel_ = Build.Panel("AboutPanel", about.transform, out_, Vector3.zero);
 		Transform panel = about.moving_panel_.transform;
-		Build.Label("AboutText", panel, "MENU_ABOUT_TEXT");
-		Build.Button("VisitWebPage", panel, about.gameObject, "onVisitWebPage", "MENU_ABOUT_WEB");
+		Build.Label("AboutText", panel, "Quavitec Slopestyle");
+		Build.Button("VisitWebPage", panel, about.gameObject, "onVisitWebPage", "Visit our web page");
 		about.apps_obj_ = Build.Obj("Apps", panel);
-		Build.Button("Hub", about.apps_obj_.transform, about.gameObject, "onHubSelected", "MENU_ABOUT_HUB");
-		Build.Button("Guide", panel, about.gameObject, "onGuideSelected", "MENU_ABOUT_GUIDE");
-		Build.Button("AboutBack", panel, about.gameObject, "onLeaveState", "MENU_BACK");
+		Build.Button("Hub", about.apps_obj_.transform, about.gameObject, "onHubSelected", "More games");
+		Build.Button("Guide", panel, about.gameObject, "onGuideSelected", "Guide");
+		Build.Button("AboutBack", panel, about.gameObject, "onLeaveState", "Back");
 		about.gameObject.SetActive(false);
 	}
 
@@ -90,7 +90,7 @@ public static class MenuScene
 		options.fx_slider_ = Build.Add<UISlider>("FxSlider", panel);
 		options.fx_slider_.eventReceiver = options.gameObject;
 		options.fx_slider_.functionName = "OnSFXSliderChange";
-		Build.Button("OptionsBack", panel, options.gameObject, "onLeaveState", "MENU_BACK");
+		Build.Button("OptionsBack", panel, options.gameObject, "onLeaveState", "Back");
 		options.gameObject.SetActive(false);
 	}
 
@@ -112,9 +112,9 @@ public static class MenuScene
 			tab("RewardsTab", rider_tabs, rider.gameObject, "moveToProgressRewards"),
 			tab("RankingTab", rider_tabs, rider.gameObject, "moveToProgressRanking"),
 			tab("MedalsTab", rider_tabs, rider.gameObject, "moveToProgressMedals") };
-		Build.Button("Race", buttons, menu.gameObject, "moveToGameScene", "MENU_RIDER_PLAY");
-		rider.tutorial_bt_ = Build.Button("Tutorial", buttons, menu.gameObject, "moveToTutorial", "MENU_RIDER_TUTORIAL").gameObject;
-		Build.Button("RiderBack", buttons, menu.gameObject, "moveToMainMenuState", "MENU_BACK");
+		Build.Button("Race", buttons, menu.gameObject, "moveToGameScene", "Race");
+		rider.tutorial_bt_ = Build.Button("Tutorial", buttons, menu.gameObject, "moveToTutorial", "Tutorial").gameObject;
+		Build.Button("RiderBack", buttons, menu.gameObject, "moveToMainMenuState", "Back");
 
 		ProgressRewardsState rewards = buildRewards(rider);
 		tabs.switch_object_ = rewards.transform;
@@ -185,7 +185,7 @@ public static class MenuScene
 		rewards.title_ = Build.Label("RewardTitle", detail.transform, string.Empty);
 		rewards.desc_ = Build.Label("RewardText", detail.transform, string.Empty);
 		rewards.image_ = Build.Add<UITexture>("RewardImage", detail.transform);
-		Build.Button("RewardClose", detail.transform, rewards.gameObject, "onAchivementClosed", "MENU_BACK");
+		Build.Button("RewardClose", detail.transform, rewards.gameObject, "onAchivementClosed", "Back");
 		rewards.states_ = new GameObject[] { grid_state, detail };
 		return rewards;
 	}
