@@ -49,6 +49,7 @@ public class AmazonPlatform : PlatformImpl
 	{
 		StaticDbg.__LOG("Service is not ready: " + error);
 		initialized_= true;
+		if (callback_ != null) callback_(false);
 	}
 
 	void serviceReadyHandler()
@@ -56,6 +57,7 @@ public class AmazonPlatform : PlatformImpl
 		StaticDbg.__LOG("Service is ready");
 
 		initialized_ = true;
+		if (callback_ != null) callback_(true);
 		// now we can talk to the service
 		if (ComponentSingleton<Platform>.Instance.supports_achievements_)
 		{
