@@ -1,6 +1,5 @@
-// Stand-in for Amazon GameCircle's AGSClient (plug-in not available here), with the queue that raises its events on a later frame.
+// Stand-in for Amazon GameCircle's AGSClient (plug-in not available here): signs the local player in, raising its events on a later frame.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 public static class AGSClient
