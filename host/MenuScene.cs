@@ -157,7 +157,7 @@ public static class MenuScene
 		box.medal_scaler_ = box.contentMedal.AddComponent<TweenScale>();
 		box.medal_alpha_ = box.contentMedal.AddComponent<TweenAlpha>();
 		box.shared_elements_ = Build.Obj("RewardOk", box.transform);
-		Build.Button("RewardOkButton", box.shared_elements_.transform, box.gameObject, "onButtonOK", "ok1");
+		Build.Button("RewardOkButton", box.shared_elements_.transform, box.gameObject, "onButtonOK", "OK");
 		box.gameObject.SetActive(false);
 		return box;
 	}
