@@ -8,8 +8,7 @@ public static class MenuScene
 	static readonly Color blue_ = new Color(1f / 255f, 170f / 255f, 225f / 255f);
 
 	//---------------------------------------------------------------------
-	// ui_root is no longer used (the message box lives in rider setup); kept while Scenes.cs passes it
-	public static SkiMenuSceneState Create(Transform parent, Transform ui_root)
+	public static SkiMenuSceneState Create(Transform parent)
 	{
 		SkiMenuSceneState menu = Build.Add<SkiMenuSceneState>("MenuScene", parent);
 		ExclusiveChild states = menu.gameObject.AddComponent<ExclusiveChild>();

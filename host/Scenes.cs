@@ -149,7 +149,7 @@ public static class Scenes
 		main.achivements_ = achievements_;
 		ExclusiveChild scenes = main.gameObject.AddComponent<ExclusiveChild>();
 
-		scenes.switch_object_ = MenuScene.Create(main.transform, ui_camera.transform).transform;
+		scenes.switch_object_ = MenuScene.Create(main.transform).transform;
 		SkiRaceGameScene race = RaceScene.Create(main.transform, ui);
 
 		// routes: easy (choice 2) is open; a 9+ variation on the easy line (JibAVariation) opens the medium line (1)
