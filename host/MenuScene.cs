@@ -108,9 +108,9 @@ public static class MenuScene
 		tabs.always_on_top_ = new Transform[] { rider_tabs, rider_buttons.transform, rider.message_box_connect_.transform };
 		Transform buttons = rider_buttons.transform;
 		rider.buttons_ = new ButtonSelector[] {
-			tab("RewardsTab", rider_tabs, rider.gameObject, "moveToProgressRewards"),
-			tab("RankingTab", rider_tabs, rider.gameObject, "moveToProgressRanking"),
-			tab("MedalsTab", rider_tabs, rider.gameObject, "moveToProgressMedals") };
+			tab("RewardsTab", "Rewards", rider_tabs, rider.gameObject, "moveToProgressRewards"),
+			tab("RankingTab", "Ranking", rider_tabs, rider.gameObject, "moveToProgressRanking"),
+			tab("MedalsTab", "Medals", rider_tabs, rider.gameObject, "moveToProgressMedals") };
 		Build.Button("Race", buttons, menu.gameObject, "moveToGameScene", "Race");
 		rider.tutorial_bt_ = Build.Button("Tutorial", buttons, menu.gameObject, "moveToTutorial", "Tutorial").gameObject;
 		Build.Button("RiderBack", buttons, menu.gameObject, "moveToMainMenuState", "Back");
@@ -126,9 +126,9 @@ public static class MenuScene
 		rider.gameObject.SetActive(false);
 	}
 
-	static ButtonSelector tab(string name, Transform parent, GameObject target, string function_name)
+	static ButtonSelector tab(string name, string caption, Transform parent, GameObject target, string function_name)
 	{
-		UIButtonMessage button = Build.Button(name, parent, target, function_name, name);
+		UIButtonMessage button = Build.Button(name, parent, target, function_name, caption);
 		Build.Sprite(name + "Bg", button.transform, "tab");
 		button.gameObject.GetComponentInChildren<UILabel>(true).color = blue_;
 		return button.gameObject.AddComponent<ButtonSelector>();
@@ -210,9 +210,9 @@ public static class MenuScene
 		ranking.ranking_entries_ = new RankingEntry[] { rankingEntry("Row", board) };
 		ranking.bottom_entry_ = rankingEntry("OwnRow", ranking.transform);
 		ranking.buttons_ = new ButtonSelector[] {
-			tab("CountryBoard", ranking.transform, ranking.gameObject, "moveToLocal"),
-			tab("GlobalBoard", ranking.transform, ranking.gameObject, "moveToGlobal"),
-			tab("FriendsBoard", ranking.transform, ranking.gameObject, "moveToFriends") };
+			tab("CountryBoard", "Country", ranking.transform, ranking.gameObject, "moveToLocal"),
+			tab("GlobalBoard", "Global", ranking.transform, ranking.gameObject, "moveToGlobal"),
+			tab("FriendsBoard", "Friends", ranking.transform, ranking.gameObject, "moveToFriends") };
 	}
 
 	static void buildMedals(RiderSetupState rider)

@@ -54,7 +54,7 @@ public static class Player
 	}
 
 	//---------------------------------------------------------------------
-	// what the screen shows: each active label's text and sprite's name, by object
+	// what the screen shows: each active label's text, sprite's name and slider's value, by object
 	public static List<string> Show()
 	{
 		List<string> lines = new List<string>();
@@ -74,6 +74,10 @@ public static class Player
 			{
 				lines.Add(path(widget) + ": [" + sprite.spriteName + "]");
 			}
+		}
+		foreach (UISlider slider in UnityEngine.Object.FindObjectsOfType(typeof(UISlider)))
+		{
+			lines.Add(path(slider) + ": <" + slider.sliderValue.ToString(CultureInfo.InvariantCulture) + ">");
 		}
 		return lines;
 	}
@@ -115,6 +119,26 @@ public static class Player
 				if (!delivered)
 				{
 					Console.WriteLine("'" + arg + "' does not take input now");
+				}
+				Wait(0);
+				break;
+			case "slide":
+				float value = 0f;
+				GameObject slid = words.Length == 3 && float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? Find(words[1]) : null;
+				UISlider slider = slid ? slid.GetComponent<UISlider>() : null;
+				if (slider == null)
+				{
+					Console.WriteLine("slide takes an active slider's name and a value from 0 to 1");
+					return true;
+				}
+				// as a drag of the thumb ends: the value changes and the receiver gets its message
+				if (UICamera.Takes(slid))
+				{
+					slider.sliderValue = value;
+				}
+				else
+				{
+					Console.WriteLine("'" + words[1] + "' does not take input now");
 				}
 				Wait(0);
 				break;

@@ -106,21 +106,25 @@ public class MenuTests
 	{
 		string path = ToMainMenu();
 		Do("click Options", "wait 1");
-		Game.Find<UISlider>("MusicSlider").sliderValue = 0.25f;
-		Game.Find<UISlider>("FxSlider").sliderValue = 0.5f;
+		Assert.Contains("OptionsPanel/MusicSlider: <1>", Do("show"));
+		Assert.Contains("OnMusicSliderChange 0.25", Do("slide MusicSlider 0.25"));
+		Do("slide FxSlider 0.5");
 		Assert.Equal(0.25f, JukeboxPlayer.Instance.music_volume_);
 		Assert.Equal(0.5f, SoundTools.Instance.getSoundVolume());
-		Do("key escape", "wait 1");
+		Do("click OptionsBack", "wait 1");
 		Assert.True(Shown("Play"));
 		Assert.Equal(0.25f, PlayerPrefs.GetFloat("music_slider_"));
 		Assert.Equal(0.5f, PlayerPrefs.GetFloat("fx_slider_"));
 
 		Game.Start(path);
-		Assert.Equal(0.25f, JukeboxPlayer.Instance.music_volume_);
+		Assert.Equal(0.25f, JukeboxPlayer.Instance.music_source_.volume);
 		Assert.Equal(0.5f, SoundTools.Instance.getSoundVolume());
 		Do("click Options", "wait 1");
-		Assert.Equal(0.25f, Game.Find<UISlider>("MusicSlider").sliderValue);
-		Assert.Equal(0.5f, Game.Find<UISlider>("FxSlider").sliderValue);
+		string shown = Do("show");
+		Assert.Contains("OptionsPanel/MusicSlider: <0.25>", shown);
+		Assert.Contains("OptionsPanel/FxSlider: <0.5>", shown);
+		Do("key escape", "wait 1");
+		Assert.Equal(0.25f, PlayerPrefs.GetFloat("music_slider_"));
 	}
 
 	[Fact]

@@ -17,6 +17,17 @@ public class UICamera : MonoBehaviour
     // and go's collider, if it has one, is enabled.
     public static bool Notify(GameObject go, string funcName, object obj)
     {
+        if (!Takes(go))
+        {
+            return false;
+        }
+        go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
+        return true;
+    }
+
+    // Host-facing: whether an input on go reaches it now (the test Notify makes before it delivers).
+    public static bool Takes(GameObject go)
+    {
         if (go == null)
         {
             return false;
@@ -28,11 +39,6 @@ public class UICamera : MonoBehaviour
         }
         // a widget whose collider is disabled cannot be hit
         Collider collider = go.GetComponent<Collider>();
-        if (collider != null && !collider.enabled)
-        {
-            return false;
-        }
-        go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
-        return true;
+        return collider == null || collider.enabled;
     }
 }
