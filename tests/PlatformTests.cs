@@ -27,6 +27,19 @@ public class PlatformTests
 
 	static string text(string name) { return Game.Find<UILabel>(name).text; }
 
+	// the level set at boot is the highest (up to the configuration's maximum) whose need the fill rate that the curves
+	// estimate for the stand-in device (shader level, processor count, graphics memory) exceeds
+	static int assertCurvesLevel()
+	{
+		RuntimeQualityManager q = RuntimeQualityManager.instance_;
+		float fill = q.shader_level_fillrate_.Evaluate(SystemInfo.graphicsShaderLevel) * q.cpu_count_fillrate_multi_.Evaluate(SystemInfo.processorCount) * q.vrma_fillrate_multi_.Evaluate(SystemInfo.graphicsMemorySize);
+		Func<int, float> need = level => (Screen.width * Screen.height + 120000) * (q.current_platform_config_.target_frame_rate_ / 1000000f) * q.quality_level_fillrate_multi_.Evaluate(level);
+		int set = QualitySettings.GetQualityLevel();
+		Assert.True(set == 0 || fill > need(set));
+		Assert.True(set == q.current_platform_config_.max_quality_setting_ || fill <= need(set + 1));
+		return set;
+	}
+
 	// a first run: the nation is picked, then Play leads to the rider setup
 	static void toRiderSetup()
 	{
@@ -132,8 +145,7 @@ public class PlatformTests
 	{
 		Game.Start();
 		Assert.Equal("Android", RuntimeQualityManager.instance_.current_platform_config_.name);
-		Assert.Equal(3, QualitySettings.GetQualityLevel());
-		Assert.Equal(30f, QualitySettings.shadowDistance);
+		Assert.Equal(10f * assertCurvesLevel(), QualitySettings.shadowDistance);
 		Material[] materials = Resources.FindObjectsOfTypeAll(typeof(Material)).Cast<Material>().ToArray();
 		Material snow = materials.Single(m => m.name == "Snow");
 		Assert.Equal("Mobile/Unlit", snow.shader.name);
@@ -184,24 +196,29 @@ public class PlatformTests
 		Player.Wait(0.1f);
 		Assert.Equal("Default", RuntimeQualityManager.instance_.current_platform_config_.name);
 		Assert.Equal(5, RuntimeQualityManager.instance_.current_platform_config_.max_quality_setting_);
+		assertCurvesLevel();
 	}
 
 	[Fact]
 	public void QualityStepsDownOnSlowFramesNotSoonerThanAllowedAndUpOnlyWhereAllowed()
 	{
 		Game.Start();
+		int level = QualitySettings.GetQualityLevel();
+		Assert.InRange(level, 1, 2);	// two or more cores, 256 MB: above the lowest, below the configuration's maximum (3)
 		for (int i = 0; i < 60; ++i) PlayerLoop.Step(0.1f);
-		Assert.Equal(3, QualitySettings.GetQualityLevel());	// 9 s since the level was set at boot
+		Assert.Equal(level, QualitySettings.GetQualityLevel());	// 9 s since the level was set at boot
 		for (int i = 0; i < 40; ++i) PlayerLoop.Step(0.1f);
-		Assert.Equal(2, QualitySettings.GetQualityLevel());
-		Assert.Equal(20f, QualitySettings.shadowDistance);
+		Assert.Equal(level - 1, QualitySettings.GetQualityLevel());
+		Assert.Equal(10f * (level - 1), QualitySettings.shadowDistance);
 
 		Player.Wait(15);
-		Assert.Equal(2, QualitySettings.GetQualityLevel());
+		Assert.Equal(level - 1, QualitySettings.GetQualityLevel());
 		RuntimeQualityManager.instance_.current_platform_config_.upquality_allowed_ = true;
-		Player.Wait(15);
-		Assert.Equal(3, QualitySettings.GetQualityLevel());
-		Player.Wait(15);
+		Player.Wait(1);
+		Assert.Equal(level, QualitySettings.GetQualityLevel());
+		Player.Wait(8);
+		Assert.Equal(level, QualitySettings.GetQualityLevel());	// not sooner than allowed
+		Player.Wait(60);
 		Assert.Equal(3, QualitySettings.GetQualityLevel());	// not above the configuration's maximum
 	}
 }

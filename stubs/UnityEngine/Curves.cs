@@ -66,8 +66,8 @@ namespace UnityEngine
             Keyframe a = keys_[i - 1], b = keys_[i];
             float dt = b.time - a.time;
             if (dt <= 0f) return b.value;
-            // an infinite tangent makes the segment a step holding the left key's value
-            if (float.IsInfinity(a.outTangent) || float.IsInfinity(b.inTangent)) return a.value;
+            // an infinite tangent makes the segment a step holding the left key's value up to the right key's time
+            if (float.IsInfinity(a.outTangent) || float.IsInfinity(b.inTangent)) return time < b.time ? a.value : b.value;
             float s = (time - a.time) / dt, s2 = s * s, s3 = s2 * s;
             return (2f * s3 - 3f * s2 + 1f) * a.value + (s3 - 2f * s2 + s) * a.outTangent * dt
                  + (-2f * s3 + 3f * s2) * b.value + (s3 - s2) * b.inTangent * dt;

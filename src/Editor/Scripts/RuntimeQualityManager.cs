@@ -183,7 +183,7 @@ public class RuntimeQualityManager : MonoBehaviour
 			// guestimate fillrate !
 			initial_fillrate_estimate = shader_level_fillrate_.Evaluate((float)SystemInfo.graphicsShaderLevel);
 			initial_fillrate_estimate *= cpu_count_fillrate_multi_.Evaluate((float)SystemInfo.processorCount);
-			initial_fillrate_estimate *= cpu_count_fillrate_multi_.Evaluate((float)SystemInfo.graphicsMemorySize);
+			initial_fillrate_estimate *= vrma_fillrate_multi_.Evaluate((float)SystemInfo.graphicsMemorySize);
 		}
 		
 		float virtual_pixel_count = (Screen.width * Screen.height+120000)*(current_platform_config_.target_frame_rate_/1000000.0f);
