@@ -54,7 +54,7 @@ public static class Player
 	}
 
 	//---------------------------------------------------------------------
-	// what the screen shows: each active label's text, sprite's name and slider's value, by object
+	// what the screen shows: each active label's text, sprite's name (and place and width where the game sizes it) and slider's value, by object
 	public static List<string> Show()
 	{
 		List<string> lines = new List<string>();
@@ -72,7 +72,7 @@ public static class Player
 			}
 			else if (sprite != null)
 			{
-				lines.Add(path(widget) + ": [" + sprite.spriteName + "]");
+				lines.Add(path(widget) + ": [" + sprite.spriteName + "]" + sized(sprite.transform));
 			}
 		}
 		foreach (UISlider slider in UnityEngine.Object.FindObjectsOfType(typeof(UISlider)))
@@ -80,6 +80,18 @@ public static class Player
 			lines.Add(path(slider) + ": <" + slider.sliderValue.ToString(CultureInfo.InvariantCulture) + ">");
 		}
 		return lines;
+	}
+
+	// a sprite the game sizes (a bar, a window): its place in the space of the path's first object, and its width
+	static string sized(Transform t)
+	{
+		if (t.localScale == Vector3.one)
+		{
+			return string.Empty;
+		}
+		Transform top = t.parent && t.parent.parent ? t.parent.parent : t.parent;
+		Vector3 at = top ? top.InverseTransformPoint(t.position) : t.position;
+		return " at " + at.x.ToString("0.##", CultureInfo.InvariantCulture) + " width " + t.localScale.x.ToString("0.##", CultureInfo.InvariantCulture);
 	}
 
 	// the widget's object with its parent and grandparent

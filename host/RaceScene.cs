@@ -280,6 +280,8 @@ public static class RaceScene
 			{
 				anim(landing, new SkiAnimationDesc[] { jump_pre_on_, jump_land_ }, new float[] { 0, 1 });
 				takeoff.addOutConnection(landing, true);
+				// the landing's end tells the race that the jump is over
+				landing.gameObject.AddComponent<SpeedBranchOptions>();
 			}
 		}
 		lane_ends.AddRange(landings);
@@ -421,7 +423,8 @@ public static class RaceScene
 			tricks.button_transforms_[i] = Build.Obj("TrickSlot" + (i + 1), tricks.transform).transform;
 			tricks.button_transforms_[i].localPosition = new Vector3(0, -80 * i, 0);
 		}
-		tricks.trick_tutorial_ = tutorial("TrickTutorial", hud.transform, "Pick a trick", false);
+		// beside the slots it is placed by: it goes with the trick bar when the choice is over
+		tricks.trick_tutorial_ = tutorial("TrickTutorial", tricks.transform, "Pick a trick", false);
 		tricks.speed_control_bar_ = bar;
 		bar.trick_controll_bar_ = tricks;
 		return bar;
@@ -442,6 +445,8 @@ public static class RaceScene
 		evaluation.AddComponent<TweenAlpha>().enabled = false;
 		watch.evaluation_label_ = Build.Label("Evaluation", evaluation.transform, string.Empty);
 		watch.gameObject.AddComponent<JumpGrabState>().grab_btn_ = pressButton("Grab", watch.transform, watch.gameObject, "grabOn", "grabOff").gameObject;
+		watch.momentum_tutorial_ = tutorial("MomentumTutorial", watch.transform, "Clean tricks raise your momentum: Hot, Cool, Yours", true);
+		playing.final_tutorial_ = tutorial("FinalTutorial", bar.transform.parent, "Last feature done: ride on to the finish", true);
 
 		SkiPathChooseState choose = Build.Add<SkiPathChooseState>("PathChoice", playing.transform);
 		choose.gameObject.AddComponent<Slowmo>();
@@ -457,14 +462,17 @@ public static class RaceScene
 		speed.slomo_effect = new ScaledCurve(AnimationCurve.Linear(0, 1, 0.01f, 0.4f), 1, 1);
 		speed.i_button_ = tweened(Build.Add<InputButton>("BrakeButton", speed.transform));
 		speed.break_button_ = Build.Sprite("BrakeIcon", speed.i_button_.transform, "brake");
+		speed.brake_tutorial_ = tutorial("BrakeTutorial", speed.transform, "Touch and hold to brake into the trick's window", false);
 
 		RailControllState rail = Build.Add<RailControllState>("Rail", playing.transform);
 		rail.speed_bar_ = bar;
-		rail.gameObject.AddComponent<Slowmo>().event_finish_time_ = 4f;
+		rail.gameObject.AddComponent<Slowmo>().event_finish_time_ = 1f;
 		rail.noise_curve = new ScaledCurve(new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.25f, 0.1f), new Keyframe(0.75f, -0.1f), new Keyframe(1, 0)), 1, 1);
 		rail.buttons_ = new ButtonSelector[] {
 			pressButton("RailLeft", rail.transform, rail.gameObject, "leftDown", "leftUp").gameObject.AddComponent<ButtonSelector>(),
 			pressButton("RailRight", rail.transform, rail.gameObject, "rightDown", "rightUp").gameObject.AddComponent<ButtonSelector>() };
+		rail.balance_tutorial_ = tutorial("BalanceTutorial", rail.transform, "Press left and right to keep your balance", false);
+		rail.balance_tutorial_.buttons_ = System.Array.ConvertAll(rail.buttons_, button => button.gameObject);
 
 		sub_states.switch_object_ = watch.transform;
 		sub_states.always_on_top_ = new Transform[] { bar.transform.parent };

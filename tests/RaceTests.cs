@@ -29,17 +29,17 @@ public class RaceTests
 		until("Watch");
 	}
 
-	// runs frames until done (at most 200 s); the first race's trick tutorial is answered with the first trick
+	// runs frames until done (at most 200 s); the first race's blocking trick tutorial is answered with the first trick
 	static bool until(Func<bool> done)
 	{
-		GameObject tutorial = Race.GetComponentInChildren<TrickControlBar>(false).trick_tutorial_.gameObject;
+		TutorialBox tutorial = Race.GetComponentInChildren<TrickControlBar>(false).trick_tutorial_;
 		for (int frame = 0; frame < 6000; ++frame)
 		{
 			if (done())
 			{
 				return true;
 			}
-			if (tutorial.activeInHierarchy)
+			if (tutorial.gameObject.activeInHierarchy && tutorial.blocking_tutorial_)
 			{
 				clickTrick(1);
 			}
@@ -74,6 +74,18 @@ public class RaceTests
 	}
 
 	static TrickControlBar Tricks { get { return Game.Find<TrickControlBar>("Tricks"); } }
+
+	static string shown(string line)
+	{
+		return Player.Show().Find(l => l.StartsWith(line));
+	}
+
+	// a first race's brake tutorial takes the input until a touch
+	static void touch()
+	{
+		Player.Execute("touch down");
+		Player.Execute("touch up");
+	}
 
 	//---------------------------------------------------------------------
 	[Fact]
@@ -162,6 +174,7 @@ public class RaceTests
 		}
 		Assert.Contains(Tricks.getCurrentTrick(), offered);
 
+		touch();
 		clickTrick(3);
 		Assert.Same(offered[2], Tricks.getCurrentTrick());
 		Player.Wait(1);
@@ -172,18 +185,21 @@ public class RaceTests
 	public void HoldingATouchBrakesInSlowMotionAndTheTakeOffIsEvaluatedAgainstTheTricksWindow()
 	{
 		startRace();
-		Skier.momentum_factor_ = 1f; // a rider with full momentum: the speed may rise to the top
 		until("SpeedControl");
+		Assert.Equal(Race.starting_momentum_, Skier.momentum_factor_);
+		touch();
 		clickTrick(1);
 		SkiTrickDesc trick = Tricks.getCurrentTrick();
 		Player.Wait(1);
 		float speed = Skier.getCurrentSpeedFactor();
 		Assert.True(speed > trick.speed_range_.getCenter());
+		// show gives the bar's fill and the trick's window in the bar's units
+		Assert.Equal(string.Format("SpeedBar/Speed/SpeedFill: [speed_fill] at 0 width {0:0.##}", 400f * speed), shown("SpeedBar/Speed/SpeedFill"));
+		Assert.Equal(string.Format("Speed/TrickTarget/TargetWindow: [target_window] at {0:0.##} width {1:0.##}", 400f * trick.speed_range_.getCenter(), 400f * trick.speed_range_.getRange()), shown("Speed/TrickTarget/TargetWindow"));
 		Player.Execute("touch down");
 		Player.Wait(0.2f);
 		Assert.True(Time.timeScale < 1f);
 		Assert.True(Skier.getCurrentSpeedFactor() < speed);
-		Assert.Equal(400f * Skier.getCurrentSpeedFactor(), Player.Find("SpeedFill").transform.localScale.x, 2);
 
 		// brake while above the window's centre, up to the take-off
 		Assert.True(until(() =>
@@ -201,8 +217,7 @@ public class RaceTests
 		Assert.InRange(entry.evaluation_factor_, 0.5f, 0.97f);
 		Assert.Equal(evaluationText(entry.evaluation_factor_), text("TrickText"));
 		// the approach of a rail is the first part of a two-part trick: the momentum stays
-		Assert.Equal(1f, Skier.momentum_factor_);
-		Assert.NotNull(Player.Find("YoursBack"));
+		Assert.Equal(Race.starting_momentum_, Skier.momentum_factor_);
 	}
 
 	[Fact]
@@ -238,20 +253,72 @@ public class RaceTests
 		Assert.NotNull(Player.Find(levels_[(int)Skier.getCurrentFeature().getLevelFromFactor(expected)] + "Back"));
 	}
 
+	// the jump of a feature (4, 5): press Grab as it leaves the kicker, release once the grab reaches held or at the landing
+	static RaceProgressEntry jump(int feature, float held)
+	{
+		Assert.True(until(() => Skier.SkiEffectsCont.current_effects_state_ == SkiEffects.EffectState.AIR && Skier.getCurrentFeature().feature_id_ == feature));
+		RaceProgressEntry entry = Race.race_pregress_.getLastEntry();
+		Player.Execute("press Grab");
+		Assert.True(until(() => Skier.grab_factor_ >= held || Skier.SkiEffectsCont.current_effects_state_ != SkiEffects.EffectState.AIR));
+		Assert.Equal(SkiEffects.EffectState.AIR, Skier.SkiEffectsCont.current_effects_state_);
+		Player.Execute("release Grab");
+		Assert.True(until(() => Player.Find("PathChoice") != null));
+		return entry;
+	}
+
 	[Fact]
-	public void GrabOnAndOffDuringAJumpDriveTheGrab()
+	public void AGrabHeldInTheAirCountsForTheJumpsExecutionWhenItReachesTheFullGrab()
 	{
 		startRace();
-		Assert.True(until(() => Skier.SkiEffectsCont.current_effects_state_ == SkiEffects.EffectState.AIR && Skier.getCurrentFeature() && Skier.getCurrentFeature().feature_id_ == 4));
-		JumpGrabState grab = Game.Find<JumpGrabState>("Watch");
-		Player.Execute("press Grab");
-		Player.Wait(0.5f);
-		Assert.True(Skier.grab_factor_ > 0.5f);
-		Assert.True(grab.getGrabTime() > 0f);
-		Player.Execute("release Grab");
-		float held = Skier.grab_factor_;
-		Player.Wait(0.3f);
-		Assert.True(Skier.grab_factor_ < held);
+		RaceProgressEntry full = jump(4, 0.9f);
+		Assert.True(full.grab_atempted_ && full.hit_grab_);
+		Assert.Equal(full.evaluation_factor_ + 1f, full.getExecution());
+		RaceProgressEntry half = jump(5, 0.4f);
+		Assert.True(half.grab_atempted_);
+		Assert.False(half.hit_grab_);
+		Assert.Equal(half.evaluation_factor_ - half.grab_error_, half.getExecution());
+	}
+
+	[Fact]
+	public void AFirstRaceShowsEachTutorialWhereTheCodeDoesAndEachRailStartsInSlowMotion()
+	{
+		startRace();
+		Dictionary<string, string> seen = new Dictionary<string, string>();
+		string late = string.Empty;
+		List<float> rails = new List<float>(); // the lowest time scale of each rail ride
+		bool on_rail = false;
+		Assert.True(until(() =>
+		{
+			ExclusiveChild playing = Game.Find<ExclusiveChild>("Playing");
+			if (playing == null)
+			{
+				return true; // the race is over
+			}
+			string state = playing.CurrentTransform.name;
+			foreach (TutorialBox box in Race.gameObject.GetComponentsInChildren<TutorialBox>(false))
+			{
+				if (!seen.ContainsKey(box.name))
+				{
+					seen[box.name] = Skier.getCurrentFeature().feature_id_ + " " + state;
+				}
+				late += box.name == "TrickTutorial" && state == "Watch" ? "trick tutorial after the take-off " : string.Empty;
+			}
+			if (state == "Rail" && !on_rail)
+			{
+				rails.Add(1f);
+			}
+			on_rail = state == "Rail";
+			if (on_rail)
+			{
+				rails[rails.Count - 1] = Mathf.Min(rails[rails.Count - 1], Time.timeScale);
+			}
+			return false;
+		}));
+		Assert.Equal(new Dictionary<string, string> { { "BrakeTutorial", "1 SpeedControl" }, { "BalanceTutorial", "1 Rail" }, { "MomentumTutorial", "2 Watch" },
+			{ "TrickTutorial", "4 SpeedControl" }, { "FinalTutorial", "6 Watch" } }, seen);
+		Assert.Equal(string.Empty, late);
+		Assert.Equal(3, rails.Count);
+		Assert.All(rails, scale => Assert.Equal(Race.features_[0].slowmo_curve_e.Evaluate(0f), scale, 2));
 	}
 
 	[Fact]

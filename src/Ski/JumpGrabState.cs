@@ -48,7 +48,7 @@ public class JumpGrabState : CustomMonoBehaviour
         else
             ski_controller_.setGrab(0f, true);
         
-        if (0.9 >= ski_controller_.grab_factor_)
+        if (ski_controller_.grab_factor_ >= 0.9)
         {
             hit_grab_ = true;
         }

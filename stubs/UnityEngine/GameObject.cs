@@ -36,8 +36,8 @@ namespace UnityEngine
         {
             if (activeSelf_ == value) return;
             activeSelf_ = value;
-            if (transform_.parent_ == null || transform_.parent_.game_object_.activeInHierarchy)
-                PlayerLoop.RefreshTree(this);
+            // also under a parent that is being deactivated: what was enabled gets its OnDisable
+            PlayerLoop.RefreshTree(this);
         }
 
         // ---- components ----

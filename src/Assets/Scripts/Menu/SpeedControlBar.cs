@@ -27,7 +27,7 @@ public class SpeedControlBar : CustomMonoBehaviour
         speed_bar_wrapper_.setBarFactor(0.001f);
 
         MyGameObject.SetActive(true);
-        ComponentSingleton<SkiRaceGameScene>.Instance.ski_controller_.momentum_factor_ = 0;
+        ComponentSingleton<SkiRaceGameScene>.Instance.ski_controller_.momentum_factor_ = ComponentSingleton<SkiRaceGameScene>.Instance.starting_momentum_;
         ComponentSingleton<SkiRaceGameScene>.Instance.ski_controller_.current_momentum_level_ = SectionedMomentumLevel.LOW;
     }
 

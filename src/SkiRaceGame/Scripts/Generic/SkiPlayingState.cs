@@ -123,6 +123,14 @@ public class SkiPlayingState : CustomMonoBehaviour {
         else
         {
             register_event = false;
+            // a landing ends the jump: its grab goes to the entry logged at the take-off
+            RaceProgressEntry jump_entry = ComponentSingleton<SkiRaceGameScene>.Instance.race_pregress_.getLastEntry();
+            if( jump_entry != null && jump_grab_state_.getGrabTime() > 0 )
+            {
+                jump_entry.grab_atempted_ = true;
+                jump_entry.hit_grab_ = jump_grab_state_.hit_grab_;
+                jump_entry.grab_error_ = ski_controller_.grab_factor_;
+            }
         }
 
         SimpleSpline spline_to_sample = ski_controller_.spline_follower_.spline_sample_.Current.Spline;
