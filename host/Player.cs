@@ -14,10 +14,10 @@ public static class Player
 	}
 
 	//---------------------------------------------------------------------
-	public static void Boot()
+	public static void Boot(int scene = 0)
 	{
 		Scenes.Register();
-		Application.LoadLevel(0);
+		Application.LoadLevel(scene);
 		Wait(0);
 	}
 
@@ -205,9 +205,10 @@ public static class Player
 	}
 
 	//---------------------------------------------------------------------
-	public static void Main()
+	// the scene to start from: 0 (the game) unless an index is given (2: the leaderboard test screen)
+	public static void Main(string[] args)
 	{
-		Boot();
+		Boot(args.Length > 0 ? int.Parse(args[0]) : 0);
 		string line;
 		while ((line = Console.ReadLine()) != null && Execute(line))
 		{

@@ -1,4 +1,5 @@
-// The scene table: scene 0 boots the platform, scene 1 holds the menu and the race, as the game's scenes did.
+// The scene table: scene 0 boots the platform, scene 1 holds the menu and the race, scene 2 the leaderboard test screen,
+// as the game's scenes did.
 using System;
 using UnityEngine;
 
@@ -13,6 +14,7 @@ public static class Scenes
 	{
 		Application.sceneBuilders[0] = BuildBoot;
 		Application.sceneBuilders[1] = BuildMain;
+		Application.sceneBuilders[2] = BuildLeaderboardTest;
 	}
 
 	//---------------------------------------------------------------------
@@ -162,5 +164,21 @@ public static class Scenes
 		achievements_[(int)AchievementIDs.JibAVariation].unlocked_feature_section_ = 1;
 		achievements_[(int)AchievementIDs.JibBVariation].unlocked_feature_ = race.features_;
 		achievements_[(int)AchievementIDs.JibBVariation].unlocked_feature_section_ = 0;
+	}
+
+	//---------------------------------------------------------------------
+	// scene 2: the leaderboard test screen, a scene of its own: its CommunityManager, six labels and a button per action
+	static void BuildLeaderboardTest()
+	{
+		LeaderboardTest test = Build.Add<LeaderboardTest>("LeaderboardTest", null);
+		test.com_mgr_ = Build.Add<CommunityManager>("CommunityManager", test.transform);
+		string[] outputs = { "LoginState", "GlobalScores", "FriendScores", "GlobalRank", "CountryScores", "CountryRank" };
+		test.output_ = Array.ConvertAll(outputs, name => Build.Label(name, test.transform, string.Empty));
+		string[][] actions = { new[] { "testLogin", "Log in" }, new[] { "testDownload", "Download" }, new[] { "testUpload", "Upload" },
+			new[] { "testAchievement", "Achievement" }, new[] { "showOpenKitUI", "OpenKit" } };
+		foreach (string[] action in actions)
+		{
+			Build.Button(action[0], test.transform, test.gameObject, action[0], action[1]);
+		}
 	}
 }

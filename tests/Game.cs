@@ -8,13 +8,13 @@ using Xunit;
 // Starts the program as the host does, on a fresh data folder (PlayerPrefs, score store).
 public static class Game
 {
-	public static string Start(string data_path = null)
+	public static string Start(string data_path = null, int scene = 0)
 	{
 		data_path = data_path ?? Path.Combine(Path.GetTempPath(), "quavitec-test-" + Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("QUAVITEC_DATA_PATH", data_path);
 		Time.timeScale = 1;
 		Input.SetTouches();
-		Player.Boot();
+		Player.Boot(scene);
 		Player.Wait(3);
 		return data_path;
 	}

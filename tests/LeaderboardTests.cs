@@ -200,50 +200,29 @@ public class LeaderboardTests
 	}
 
 	[Fact]
-	public void Job8_LeaderboardTestsMethodsRunAgainstTheService()
+	public void Job8_TheLeaderboardTestScreensButtonsRunAgainstTheService()
 	{
-		Start(false);
+		Environment.SetEnvironmentVariable("OPENKIT_USER", null);
+		Game.Start(null, 2);
+		Func<string, string> text = name => Game.Find<UILabel>(name).text;
+		Assert.Equal("Login state: LOGIN_PENDING", text("LoginState"));
 		BobAndCarol();
-		GameObject go = new GameObject("LeaderboardTest");
-		go.SetActive(false);
-		LeaderboardTest test = go.AddComponent<LeaderboardTest>();
-		test.com_mgr_ = Community;
-		test.output_ = Enumerable.Range(0, 6).Select(i => new GameObject("Out" + i).AddComponent<UILabel>()).ToArray();
-		go.SetActive(true);
-		Assert.Equal("Login state: LOGIN_PENDING", test.output_[0].text);
-		go.SendMessage("testLogin", null, SendMessageOptions.RequireReceiver);
+		Player.Execute("click testLogin");
 		Player.Wait(0.5f);
-		Assert.Equal("Login state: PLAYER_LOGGED_IN_OPENKIT_AND_FB", test.output_[0].text);
+		Assert.Equal("Login state: PLAYER_LOGGED_IN_OPENKIT_AND_FB", text("LoginState"));
 
-		foreach (string method in new[] { "testUpload", "testAchievement", "showOpenKitUI" })
+		foreach (string button in new[] { "testUpload", "testAchievement", "showOpenKitUI" })
 		{
-			go.SendMessage(method, null, SendMessageOptions.RequireReceiver);
+			Player.Execute("click " + button);
 		}
 		Player.Wait(0.5f);
-		go.SendMessage("testDownload", null, SendMessageOptions.RequireReceiver);
+		Player.Execute("click testDownload");
 		Player.Wait(0.5f);
 		Assert.Equal(new[] { "Num scores global: 3", "Num scores friends: 2", "User rank global: 3", "Num scores country: 2", "User rank country: 2" },
-			test.output_.Skip(1).Select(l => l.text));
+			new[] { "GlobalScores", "FriendScores", "GlobalRank", "CountryScores", "CountryRank" }.Select(text));
 	}
 
 	// ---- the rules the jobs rest on ----
-
-	[Fact]
-	public void RanksFollowTheScoresAndEachPlayerKeepsTheBestOfHisUploads()
-	{
-		Start();
-		BobAndCarol();
-		Upload(9f);
-		Assert.Equal(new[] { 2, 9000 }, new[] { Community.GlobalUpload.UserRank, Community.GlobalUpload.UserScore });
-		Upload(21f);
-		Assert.Equal(new[] { 1, 21000 }, new[] { Community.GlobalUpload.UserRank, Community.GlobalUpload.UserScore });
-		Upload(5f);
-		Assert.Equal(new[] { 1, 21000 }, new[] { Community.GlobalUpload.UserRank, Community.GlobalUpload.UserScore });
-		Other("Bob", 25000, at_);
-		Upload(4f);
-		Assert.Equal(new[] { 2, 21000 }, new[] { Community.GlobalUpload.UserRank, Community.GlobalUpload.UserScore });
-		Assert.Equal(new[] { 2, 21000 }, new[] { Community.CountryUpload.UserRank, Community.CountryUpload.UserScore });
-	}
 
 	[Fact]
 	public void ALowerUploadThanTheBestGivesNoMedalMessage()

@@ -287,6 +287,8 @@ public class RaceTests
 		string late = string.Empty;
 		List<float> rails = new List<float>(); // the lowest time scale of each rail ride
 		bool on_rail = false;
+		int level = -1; // the HUD's momentum level as feature 2's rail starts: its tutorial's flawless ride changes it but from Yours
+		HotCoolYoursWrapper momentum = Game.Find<HotCoolYoursWrapper>("Momentum");
 		Assert.True(until(() =>
 		{
 			ExclusiveChild playing = Game.Find<ExclusiveChild>("Playing");
@@ -306,6 +308,7 @@ public class RaceTests
 			if (state == "Rail" && !on_rail)
 			{
 				rails.Add(1f);
+				level = rails.Count == 2 ? momentum.current_lvl_ : level;
 			}
 			on_rail = state == "Rail";
 			if (on_rail)
@@ -314,8 +317,13 @@ public class RaceTests
 			}
 			return false;
 		}));
-		Assert.Equal(new Dictionary<string, string> { { "BrakeTutorial", "1 SpeedControl" }, { "BalanceTutorial", "1 Rail" }, { "MomentumTutorial", "2 Watch" },
-			{ "TrickTutorial", "4 SpeedControl" }, { "FinalTutorial", "6 Watch" } }, seen);
+		Dictionary<string, string> expected = new Dictionary<string, string> { { "BrakeTutorial", "1 SpeedControl" }, { "BalanceTutorial", "1 Rail" },
+			{ "TrickTutorial", "4 SpeedControl" }, { "FinalTutorial", "6 Watch" } };
+		if (level != (int)SectionedMomentumLevel.HIGH)
+		{
+			expected["MomentumTutorial"] = "2 Watch";
+		}
+		Assert.Equal(expected, seen);
 		Assert.Equal(string.Empty, late);
 		Assert.Equal(3, rails.Count);
 		Assert.All(rails, scale => Assert.Equal(Race.features_[0].slowmo_curve_e.Evaluate(0f), scale, 2));

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -54,8 +56,10 @@ public class UtilityTests
 
 	// One race run shared by jobs 1-3: a first run's race from the main menu on the easy route until the trick tutorial
 	// stops it. Kept: its log, what a listener registered with SkiEffects heard, the frames where the particle sets
-	// disagreed with the effects state, the momentum level before and after the start, the snow loop at the end.
-	static string ride_, heard_, wrong_, levels_, snow_loop_;
+	// disagreed with the effects state, the momentum level before and after the start, the snow loop at the end, and the
+	// sound each logged evaluation must give by its points (a percentage, a perfect, a miss's wondering crowd), and the
+	// stinger each rise of the HUD's momentum level must give.
+	static string ride_, heard_, wrong_, levels_, snow_loop_, evaluations_, stingers_;
 
 	static void Race()
 	{
@@ -73,6 +77,9 @@ public class UtilityTests
 		MomentumSoundController momentum = MomentumSoundController.Instance;
 		levels_ = momentum.old_sound_level_.ToString();
 		wrong_ = "";
+		stingers_ = "";
+		HotCoolYoursWrapper hud = SkiRaceGameScene.Instance.gameObject.GetComponentsInChildren<HotCoolYoursWrapper>(true)[0];
+		int level = 0;
 		ride_ = Log(() =>
 		{
 			Player.Execute("click RouteEasy");
@@ -85,9 +92,16 @@ public class UtilityTests
 				{
 					wrong_ += fx.current_effects_state_ + " ";
 				}
+				stingers_ += hud.current_lvl_ != level && hud.current_lvl_ > 0 ? (hud.current_lvl_ == 1 ? "momentum_cool " : "momentum_yours ") : "";
+				level = hud.current_lvl_;
 			}
 		});
 		heard_ = listener.got_;
+		evaluations_ = string.Join(" ", SkiRaceGameScene.Instance.race_pregress_.getListOfEntriesForFeatureID(1, 2, 3, 4, 5, 6).ConvertAll(entry =>
+		{
+			int points = Mathf.RoundToInt(entry.evaluation_factor_ * 100);
+			return points == 100 ? "perfect" : points > 0 ? "percent" : "crowd_wondering_small";
+		}));
 		SkiSoundController sound = fx.GetComponent<SkiSoundController>();
 		snow_loop_ = "mute " + sound.snow_loop_.mute + ", playing " + sound.snow_loop_.isPlaying;
 		Time.timeScale = 1f;
@@ -108,8 +122,11 @@ public class UtilityTests
 	{
 		Race();
 		Assert.Equal("FAIL HOT HOT", levels_);
-		Assert.Matches("play (percent|perfect|crowd_wondering_small)", ride_);
-		Assert.Contains("play crowd_", ride_);
+		MatchCollection played = Regex.Matches(ride_, "play (percent|perfect|crowd_wondering_small)\\b");
+		Assert.Equal(evaluations_, string.Join(" ", played.Select(m => m.Groups[1].Value)));
+		// the first race's rail at feature 2 is balanced for the rider: the momentum rises, to Cool or Yours, with its stinger
+		Assert.NotEmpty(stingers_);
+		Assert.Equal(stingers_, string.Concat(Regex.Matches(ride_, "play (momentum_cool|momentum_yours)").Select(m => m.Groups[1].Value + " ")));
 	}
 
 	[Fact]
