@@ -190,7 +190,7 @@ public static class MenuScene
 	}
 
 	//---------------------------------------------------------------------
-	static RankingEntry rankingEntry(string name, Transform parent)
+	public static RankingEntry rankingEntry(string name, Transform parent)
 	{
 		RankingEntry entry = Build.Add<RankingEntry>(name, parent);
 		entry.label1_ = Build.Label(name + "Rank", entry.transform, string.Empty);

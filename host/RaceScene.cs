@@ -510,19 +510,18 @@ public static class RaceScene
 		results.trick_variation_ = card("Variation", score.transform, TrickResultFeature.FeatureType.Variation, 200);
 		Build.Button("Replay", score.transform, results.gameObject, "ShowReplay", "Replay");
 		results.continue_button_ = Build.Button("Restart", score.transform, results.gameObject, "RestartEvent", "Continue").gameObject;
+		Build.Button("ShowRanking", score.transform, results.gameObject, "showRanking", "Ranking");
 
+		// the ranking panel: the ranks of the race's upload and three rows of friends (the results make them from the first)
 		GameObject ranking = Build.Obj("ResultsRanking", results.transform);
 		results.global_rank_ = Build.Label("GlobalRank", ranking.transform, string.Empty);
 		results.country_rank_ = Build.Label("CountryRank", ranking.transform, string.Empty);
 		results.friend_rankings_ = new RankingEntry[3];
 		for (int i = 0; i < results.friend_rankings_.Length; ++i)
 		{
-			RankingEntry entry = Build.Add<RankingEntry>("Friend" + (i + 1), ranking.transform);
-			entry.label1_ = Build.Label("Friend" + (i + 1) + "Rank", entry.transform, string.Empty);
-			entry.label2_ = Build.Label("Friend" + (i + 1) + "Nick", entry.transform, string.Empty);
-			entry.label3_ = Build.Label("Friend" + (i + 1) + "Score", entry.transform, string.Empty);
-			results.friend_rankings_[i] = entry;
+			results.friend_rankings_[i] = MenuScene.rankingEntry("Friend" + (i + 1), ranking.transform);
 		}
+		Build.Button("RankingDone", ranking.transform, results.gameObject, "rankingFinished", "Continue");
 		results.states_ = new GameObject[] { score, ranking };
 	}
 

@@ -7,7 +7,7 @@ using Xunit;
 // Issue 9: login, country, upload, boards, ranking/medals tabs and ranking achievements, with several players' scores.
 public class LeaderboardTests
 {
-	const int global_ = 759, at_ = 761, de_ = 918, ru_ = 956;
+	internal const int global_ = 759, at_ = 761, de_ = 918, ru_ = 956;
 
 	static Leaderboard Board { get { return Leaderboard.Instance; } }
 	static CommunityManager Community { get { return Leaderboard.Instance.com_mgr_; } }
@@ -35,7 +35,7 @@ public class LeaderboardTests
 	}
 
 	// Another player's device on the same service: signs in as nick and submits to the global and country boards.
-	static void Other(string nick, long value, int country)
+	internal static void Other(string nick, long value, int country)
 	{
 		Environment.SetEnvironmentVariable("OPENKIT_USER", nick);
 		OKManager.ShowLoginToOpenKitWithDismissCallback(null);

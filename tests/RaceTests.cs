@@ -409,6 +409,35 @@ public class RaceTests
 	}
 
 	[Fact]
+	public void TheResultsRankingGivesTheUploadsRanksAndTheFriendsAroundThePlayerAndLeavesToTheMenu()
+	{
+		Game.Start();
+		LeaderboardTests.Other("Bob", 9000000, LeaderboardTests.at_);
+		LeaderboardTests.Other("Carol", 8000000, LeaderboardTests.de_);
+		LeaderboardTests.Other("Dave", 7000000, LeaderboardTests.de_);
+		LeaderboardTests.Other("Eve", 1000, LeaderboardTests.de_);
+		foreach (string command in new[] { "click AT", "click NationConfirm", "wait 1", "click Play", "wait 1", "click MessageOk", "wait 1",
+			"click RankingTab", "wait 0.5", "click Race", "wait 1", "click IntroTutorialOk", "click RouteEasy" })
+		{
+			Player.Execute(command);
+		}
+		until("Replaying");
+		Player.Execute("click Skip");
+		Player.Wait(1.5f);
+		Player.Execute("click ShowRanking");
+		Assert.Null(Player.Find("ResultsScore"));
+		Assert.Equal("4th", text("GlobalRank"));
+		Assert.Equal("2nd", text("CountryRank"));
+		Assert.Equal(new[] { "2nd Carol " + UIUtil.GetFormattedNumber(8000) + " DE", "3rd Dave " + UIUtil.GetFormattedNumber(7000) + " DE", "4th Eve 1 DE" }, Array.ConvertAll(Player.Find("ResultsRanking").GetComponentsInChildren<RankingEntry>(false),
+			row => row.label1_.text + " " + row.label2_.text + " " + row.label3_.text + " " + row.flag_.spriteName));
+
+		Player.Execute("click RankingDone");
+		Player.Wait(0);
+		Assert.Null(Player.Find("RaceScene"));
+		Assert.NotNull(Player.Find("RiderSetup"));
+	}
+
+	[Fact]
 	public void PauseStopsTimeResumeContinuesAndRestartGoesBackToTheIntroAndTheMenu()
 	{
 		startRace();

@@ -214,6 +214,29 @@ public class SkiResultState : CustomMonoBehaviour
             ranking_shown_ = true;
             return;
         }
+
+        CommunityManager com_mgr = ComponentSingleton<Leaderboard>.Instance.com_mgr_;
+        if( com_mgr.GlobalUpload == null || com_mgr.GlobalUpload.UserRank < 0 )
+        {
+            ranking_shown_ = true;
+            return;
+        }
+        global_rank_.text = UIUtil.ConvertRankToString( com_mgr.GlobalUpload.UserRank );
+        country_rank_.text = UIUtil.ConvertRankToString( com_mgr.CountryUpload.UserRank );
+
+        // the friends ranked around the player, a row each made from the first row
+        List<OpenKit.OKScore> friends = ComponentSingleton<Leaderboard>.Instance.FriendScores ?? new List<OpenKit.OKScore>();
+        int below = friends.FindIndex( score => score.scoreValue < com_mgr.GlobalUpload.UserScore );
+        int first = Mathf.Clamp( ( below < 0 ? friends.Count : below ) - friend_rankings_.Length / 2, 0, Mathf.Max( 0, friends.Count - friend_rankings_.Length ) );
+        for( int i = 0; i < friend_rankings_.Length; ++i ) {
+            if( i > 0 ) {
+                friend_rankings_[i] = Instantiate( friend_rankings_[0] ) as RankingEntry;
+                Transform t = friend_rankings_[i].transform;
+                t.parent = friend_rankings_[0].transform.parent;
+                t.localPosition = friend_rankings_[0].transform.localPosition - new Vector3( 0, 44 * i, 0 );
+            }
+            friend_rankings_[i].Init( first + i < friends.Count ? friends[ first + i ] : null, 12 );
+        }
     }
 
     private void showRanking()
