@@ -155,9 +155,10 @@ public static class Player
 				Wait(0);
 				break;
 			case "touch":
-				if (words.Length > 1 && words[1] == "down")
+				float x = Screen.width * 0.5f, y = Screen.height * 0.5f;
+				if (words.Length > 1 && words[1] == "down" && (words.Length < 4 || float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out x) && float.TryParse(words[3], NumberStyles.Float, CultureInfo.InvariantCulture, out y)))
 				{
-					touch_position_ = words.Length > 3 ? new Vector2(float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture)) : new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
+					touch_position_ = new Vector2(x, y);
 					Input.SetTouches(new Touch(0, touch_position_, TouchPhase.Began, 1));
 				}
 				else if (words.Length > 1 && words[1] == "up")

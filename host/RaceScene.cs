@@ -454,7 +454,7 @@ public static class RaceScene
 		choose.path_b_ = route("PathB", choose.transform, "B");
 		choose.path_c_ = route("PathC", choose.transform, "C");
 
-		// braking: slow motion while the touch is held (sub_time_on_brake_ is then one frame's time, else 0)
+		// braking: slow motion while the touch is held (sub_time_on_brake_ is then the time held, else 0)
 		SkiSpeedControlState speed = Build.Add<SkiSpeedControlState>("SpeedControl", playing.transform);
 		speed.controll_bar_ = bar;
 		speed.gameObject.AddComponent<Slowmo>().unending_ = true;

@@ -142,7 +142,8 @@ public class SkiSpeedControlState : CustomMonoBehaviour
 		if (ComponentSingleton<SkiRaceGameScene>.Instance.tutorial_enabled_ && brake_tutorial_ && brake_tutorial_.MyGameObject.activeSelf)
 			brake_tutorial_.HideTutorial();
 
-        sub_time_on_brake_ = 0f;
+        if (!break_pressed_)
+            sub_time_on_brake_ = 0f;
         break_pressed_ = true;
     }
 

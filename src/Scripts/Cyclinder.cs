@@ -73,6 +73,7 @@ public class ReplacementSampleSkiRecorder
     
 
     public RecorderState recording_state_ = RecorderState.IDLE;
+    RecorderState paused_state_ = RecorderState.IDLE;
 
     public SkiRecorderSampleHeader sample_header_ = null;
 
@@ -228,12 +229,14 @@ public class ReplacementSampleSkiRecorder
     }
     public void setState(RecorderState set_state)
     {
+        bool resumed = recording_state_ == RecorderState.PAUSE && set_state == paused_state_;
         if (recording_state_ != set_state)
         {
+            paused_state_ = set_state == RecorderState.PAUSE ? recording_state_ : paused_state_;
             recording_state_ = set_state;
             on_state_change_.Invoke(this);
         }
-        if (set_state == RecorderState.PAUSE)
+        if (set_state == RecorderState.PAUSE || resumed)
         {
             
             return;

@@ -14,6 +14,7 @@ namespace UnityEngine
     public static class AudioSettings
     {
         public static AudioSpeakerMode speakerMode { get; set; } = AudioSpeakerMode.Stereo;
+        public static int outputSampleRate { get; set; } = 44100;
     }
 
     public sealed class AudioSource : Behaviour

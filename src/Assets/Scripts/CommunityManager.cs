@@ -339,7 +339,7 @@ public class Leaderboard : ComponentSingleton<Leaderboard>
 			yield return my_ip;
 			ip_adress = my_ip.text;
 			ip_adress = ip_adress.Substring(ip_adress.IndexOf(":")+1);
-			ip_adress = ip_adress.Substring(0,ip_adress.IndexOf("<"));
+			ip_adress = ip_adress.IndexOf("<") < 0 ? ip_adress : ip_adress.Substring(0,ip_adress.IndexOf("<"));
 			ip_adress = ip_adress.Trim();
 		}
 		

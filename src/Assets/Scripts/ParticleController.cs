@@ -99,7 +99,7 @@ public class ParticleController : SkiStateNotificationInterface {
 						attached_systems.system_.transform.rotation) as GameObject,
 					true);
 			attached_systems.created_instances_[i].transform.parent = attached_systems.attached_transforms_[i];
-			attached_systems.created_instances_[i].transform.parent.localPosition = Vector3.zero;
+			attached_systems.created_instances_[i].transform.localPosition = Vector3.zero;
 		}
 		SetParticlesOff( attached_systems );
 	}

@@ -244,7 +244,7 @@ public class ProgressRankingState : CustomMonoBehaviour
             }
         }
 
-        if (list != null && list.Count >= 1 && ranking_entries_.Length != list.Count )
+        if (list != null && list.Count >= 1 && ranking_entries_.Length < list.Count )
             Array.Resize(ref ranking_entries_, list.Count);
 
         bool HighlightedEntryFound = false;

@@ -76,7 +76,7 @@ public class SimpleSplineFollower : CustomMonoBehaviour
             spline_sample_.out_branch_id_ = UnityEngine.Random.Range(0, target_spline_.NumOutConnections);
         
         spline_sample_.init(target_spline_.FirstPoint);
-        last_frame_pos_ = Vector3.zero;
+        last_frame_pos_ = target_spline_.FirstPoint.getPos();
         current_progress_ = 0;
         last_section_prec_ = 0;
         section_distance_ = spline_sample_.getSampleDistance();

@@ -114,6 +114,7 @@ public class SceneManager : MonoBehaviour
 		else
 		{
 			Application.LoadLevel(level);
+			yield return 0;
 		}
 		
 		if (load_scene_postprocess_ != null)

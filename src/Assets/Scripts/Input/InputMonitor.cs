@@ -103,9 +103,13 @@ public class InputArea
 
     public void ReportInput<T>(T arg1)
     {
-		if(on_input_ != null)
+		if(on_input_ is InputCallback<T>)
 		{
 	        (on_input_ as InputCallback<T>)(arg1);
+		}
+		else
+		{
+			ReportInput();
 		}
     }
 
@@ -118,7 +122,7 @@ public class InputArea
 public class InputMonitor : MonoBehaviour
 {
     public InputType input_messages_;
-    public float min_swipe_distance_ = 0.05f * Screen.width;
+    public float min_swipe_distance_;
     public float max_swipe_time = 0.5f;
 
     InputDescription[] inputs_ = new InputDescription[10];
@@ -126,7 +130,7 @@ public class InputMonitor : MonoBehaviour
 
     void Start()
     {
-
+        min_swipe_distance_ = 0.05f * Screen.width;
     }
     void Update()
     {
@@ -151,7 +155,7 @@ public class InputMonitor : MonoBehaviour
                 if (touch.fingerId >= inputs_.Length)
                 {
                     // Ignore it.
-                    break;
+                    continue;
                 }
 
                 switch (touch.phase)

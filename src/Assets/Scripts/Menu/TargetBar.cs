@@ -76,7 +76,7 @@ public class TargetBar : CustomMonoBehaviour
 
 			bar.transform.localScale = VectorUtil.setY(bar.transform.localScale, Mathf.Lerp(bar_height_min_, bar_height_max_, factor));
 
-			float f = (Mathf.Abs(i)) / ((float)numVisibleBarsHalf);
+			float f = (Mathf.Abs(i)) / Mathf.Max(1f, numVisibleBarsHalf);
 			bar.color = color_gradient_.Evaluate(f);
 			++index;
 		}

@@ -93,7 +93,7 @@ public class TrickButtonWrapper : CustomMonoBehaviour
 		
 		if (alpha_ != null)
 		{
-			alpha_.delay = scaler_.delay;
+			alpha_.delay = (num_in_list+1) * 0.15f;
 			alpha_.Reset();
 			alpha_.Play(true);
 		}

@@ -19,8 +19,8 @@ public class MoveIntroCam : CustomMonoBehaviour
             current_play_time_ += Time.deltaTime;
             if( current_play_time_ >= play_time_ )
             {
-                on_move_camera_finished_.Invoke( this );
                 stopMove();
+                on_move_camera_finished_.Invoke( this );
             }
         }
     }

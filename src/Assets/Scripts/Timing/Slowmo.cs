@@ -26,7 +26,7 @@ public class Slowmo : TimedEvent
     protected override void EventUpdate()
     {
 
-        if (ConstTimeFac >= 0)
+        if (ConstTimeFac > 0)
         {
             setTimeScale(ConstTimeFac );
         }

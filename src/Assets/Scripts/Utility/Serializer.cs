@@ -112,7 +112,7 @@ public class Serializer : MonoBehaviour
         }
         catch (Exception e)
         {
-            Console.WriteLine(e);
+            Debug.LogException(e);
             return null;
         }
 
@@ -132,7 +132,7 @@ public class Serializer : MonoBehaviour
         }
         catch (Exception e)
         {
-            Console.WriteLine(e);
+            Debug.LogException(e);
             return default(T);
         }
     }

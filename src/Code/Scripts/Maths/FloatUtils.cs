@@ -24,8 +24,8 @@ public static class FloatUtil
   public static float getFactorBetween(float evaluate, float first, float second, bool clamp = true)
   {
 
-    return clamp ? (evaluate - first)/ClampNoZero(second - first) :
-      Mathf.Clamp01(evaluate - first) / ClampNoZero(second - first);
+    return clamp ? Mathf.Clamp01((evaluate - first)/ClampNoZero(second - first)) :
+      (evaluate - first) / ClampNoZero(second - first);
   }
 
   public static bool IsBetween(float evaluate, float a, float b)
@@ -100,7 +100,7 @@ public class FloatRange
   {
     if(min_ == max_)
     {
-      return f_value == min_ ? 1 : 0;
+      return f_value == min_ ? 0 : 1;
 
     }
 

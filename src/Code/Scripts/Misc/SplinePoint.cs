@@ -166,7 +166,7 @@ public class SplinePoint : CustomMonoBehaviour
   public void setTanType(TangentType tan_type)
   {
     bool new_is_free = tan_type == TangentType.Free || tan_type == TangentType.Free_Seperate;
-    bool old_is_free = interpolation_type_ == TangentType.Free;
+    bool old_is_free = interpolation_type_ == TangentType.Free || interpolation_type_ == TangentType.Free_Seperate;
     if (!old_is_free && new_is_free)
     {
       next_tan_ = Vector3.Lerp(

@@ -99,6 +99,11 @@ public class CustomQualitySetting : ScriptableObject
 			QualitySettings.vSyncCount = (int)vSyncCount;
 		}
 
+		if( enable_audio_sample_rate_ )
+		{
+			AudioSettings.outputSampleRate = audio_sample_rate_;
+		}
+
 		if( enable_speaker_mode_ )
 		{
 			AudioSettings.speakerMode = speaker_mode_;

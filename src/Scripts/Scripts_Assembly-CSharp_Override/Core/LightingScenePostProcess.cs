@@ -17,6 +17,8 @@ public class LightingScenePostProcess : MonoBehaviour
 
 	public Color override_color = Color.white;
 
+	System.Collections.Generic.HashSet<Light> processed_lights_ = new System.Collections.Generic.HashSet<Light>();
+
 
 	// Use this for initialization
 	void Start () {
@@ -30,11 +32,15 @@ public class LightingScenePostProcess : MonoBehaviour
 
 	void PostProcessLighting()
 	{
-		Object[] lights = Resources.FindObjectsOfTypeAll(typeof(Light));
+		Object[] lights = Object.FindObjectsOfType(typeof(Light));
 	
 		for (int n=0; n<lights.Length;n++)
 		{
 			var light = lights[n] as Light;
+			if( !processed_lights_.Add(light) )
+			{
+				continue;
+			}
 			
 			if( limmet_light_type_ )
 			{

@@ -55,7 +55,7 @@ public class PlatformConfig : ScriptableObject {
 				case (SystemConfigrationParams.deviceModel):
 					idx = (val_0.IndexOf(",")-1);
 					if(idx >=0 && idx+1 < val_0.Length)
-						val_0 = val_0.Substring(idx,1);
+						val_0 = System.Text.RegularExpressions.Regex.Match(val_0.Substring(0,idx+1), @"\d+$").Value;
 					
 					if(val_1.Contains("iPad")){
 						val_1 = "4";
@@ -64,7 +64,7 @@ public class PlatformConfig : ScriptableObject {
 					{
 						idx = (val_1.IndexOf(",")-1);
 						if(idx >=0 && idx+1 < val_1.Length)
-							val_1 = val_1.Substring(idx,1);
+							val_1 = System.Text.RegularExpressions.Regex.Match(val_1.Substring(0,idx+1), @"\d+$").Value;
 					}
 					StaticDbg.__LOG("device model: "+val_0+" vs "+val_1);
 					break;

@@ -294,7 +294,7 @@ public class SkiController : CustomMonoBehaviour
         updateDynamicSpeed();
         resetOverrideTransform();
 
-        if (up_factor_param)
+        if (up_factor_param && override_transform_)
         {
             float normal_up_factor = up_factor_param.getParamValue(animation_controller_);
             Vector3 _up_dir = Vector3.Slerp(this.MyTransform.up, Vector3.up, normal_up_factor);
@@ -505,7 +505,7 @@ public class SkiController : CustomMonoBehaviour
         {
             switch_param_.setParamValue(animation_controller_, (switch_ == 1f) ? 0f : 1f);
         }
-        else if (trick_desc)
+        else if (trick_desc && switch_param_)
         {
             switch_param_.setParamValue(animation_controller_, switch_);
         }

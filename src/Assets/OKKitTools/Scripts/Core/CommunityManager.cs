@@ -144,6 +144,7 @@ public class CommunityManager : OKBaseInitializer
                 if (login_callback_ != null)
                 {
                     login_callback_(true);
+                    login_callback_ = null;
                 }
             }
         }
@@ -172,6 +173,7 @@ public class CommunityManager : OKBaseInitializer
         if (ok_state_ == OpenKitState.LOGIN_PENDING ||
            (ok_state_ == OpenKitState.PLAYER_LOGGED_IN_OPENKIT_AND_FB && !OKManager.IsFBSessionOpen()))
         {
+             ok_state_ = OpenKitState.LOGIN_PENDING;
              initOKUser();
         }
         else if (ok_state_ >= OpenKitState.PLAYER_LOGGED_IN_OPENKIT && 
@@ -190,6 +192,7 @@ public class CommunityManager : OKBaseInitializer
         if (login_callback_ != null)
         {
             login_callback_(ok_state_ == OpenKitState.PLAYER_LOGGED_IN_OPENKIT_AND_FB);
+            login_callback_ = null;
         }
         check_login_state_ = false;
     }
@@ -448,6 +451,7 @@ public class OKLeaderboardDataLoader
                 global_scores_.Clear();
             }
             StaticDbg.__LOG("Failed to get scores: " + e.Message);
+            status_ = Status.FAILED;
             if (callback_pendings_ == 0)
             {
                 finish();
@@ -480,6 +484,7 @@ public class OKLeaderboardDataLoader
                 friend_scores_.Clear();
             }
             StaticDbg.__LOG("Failed to get scores: " + e.Message);
+            status_ = Status.FAILED;
             if (callback_pendings_ == 0)
             {
                 finish();
@@ -509,6 +514,7 @@ public class OKLeaderboardDataLoader
         {
             user_score_ = null;
             StaticDbg.__LOG("Failed to get scores: " + e.Message);
+            status_ = Status.FAILED;
         }
         if (callback_pendings_ == 0)
         {

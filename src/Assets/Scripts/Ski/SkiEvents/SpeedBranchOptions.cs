@@ -21,6 +21,7 @@ public class SpeedBranchOptions : CustomMonoBehaviour {
 		if(!my_spline_)
 		{
 			Debug.LogError( name + " has no spline");
+			return;
 		}
 		connected_splines_ = my_spline_.out_connections_;
 		if(my_spline_.NumOutConnections <= 0)
@@ -112,7 +113,7 @@ public class SpeedBranchOptions : CustomMonoBehaviour {
 	
 	private void OnDrawGizmos() {
 		if(enabled) {
-			Transform drawPosition = MyTransform.GetChild(MyTransform.childCount -1);
+			Transform drawPosition = MyTransform.childCount > 0 ? MyTransform.GetChild(MyTransform.childCount -1) : null;
 			if(drawPosition == null)
 			{
 				drawPosition = MyTransform;

@@ -37,7 +37,7 @@ public class SpeedControl : CustomMonoBehaviour {
 	
 	private void OnDrawGizmos() {
 		if(enabled) {
-			Transform drawPosition = MyTransform.GetChild(0);
+			Transform drawPosition = MyTransform.childCount > 0 ? MyTransform.GetChild(0) : null;
 			if(drawPosition == null)
 			{
 				drawPosition = MyTransform;

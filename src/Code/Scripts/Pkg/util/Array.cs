@@ -163,7 +163,7 @@ public static class ArrayUtil
   public static void ArrayRemove<T>(ref T[] array, T item, bool resize_array = true) where T : Object
   {
 
-    int index = ArrayIndex(array, item);
+    int index = array == null ? -1 : ArrayIndex(array, item);
 
     if(index >= 0)
       ArrayRemove(ref array, index, resize_array);

@@ -33,8 +33,8 @@ public class AchievementDesc : Achievement
 	{
 		if(unlocked_feature_ == null) return;
 		for(int i=0; i< unlocked_feature_.Length; ++i){
-			if(!unlocked_feature_[i]) return;
-			if(unlocked_feature_section_ >= unlocked_feature_[i].choice_enabled_transforms_.Length) return;
+			if(!unlocked_feature_[i]) continue;
+			if(unlocked_feature_section_ >= unlocked_feature_[i].choice_enabled_transforms_.Length) continue;
 			
 			unlocked_feature_[i].choice_enabled_transforms_[ArrayUtil.clampLength(unlocked_feature_section_, unlocked_feature_[i].choice_enabled_transforms_.Length)] = Completed;
 		}

@@ -111,7 +111,7 @@ public class MomentumSoundController : ComponentSingleton<MomentumSoundControlle
 					SoundTools.Instance.playSoundOneShot("crowd_clapping_med", 128, 1.0f, false, 0.98f, 1.02f, SoundTools.OneShotOutput.CROWD_POSITIVE);
 					SoundTools.Instance.playSoundOneShot("crowd_cheering_med", 128, 1.0f, false, 0.98f, 1.02f, SoundTools.OneShotOutput.CROWD_POSITIVE);
 				}
-			}else if(cool_counter_ >4)
+			}else if(cool_counter_ >=4)
 			{
 				int random_sound = Random.Range(0, 100);
 				
@@ -280,7 +280,7 @@ public class MomentumSoundController : ComponentSingleton<MomentumSoundControlle
 		
 		if(eval > 50 && eval < 75){
 			sound_speed = 1.0f;
-		}else if(eval > 75){
+		}else if(eval >= 75){
 			sound_speed = 1.05f;
 		}
 

@@ -42,6 +42,11 @@ public static class UIUtil
 				tex = null;
 				www = null;
 			}
+			else
+			{
+				www.Dispose();
+				GameObject.Destroy(tex);
+			}
 		}else{
 			Debug.LogError("ui_texture == null");
 		}

@@ -295,7 +295,7 @@ public class SimpleSpline : CustomMonoBehaviour
 	
     public int getInConectionIndex(SimpleSpline spline)
 	{
-        if (NumOutConnections <= 0 || spline == this) 
+        if (NumInConnections <= 0 || spline == this) 
 			return -1;
 
 		return ArrayUtil.ArrayIndex(in_connections_, spline);
@@ -350,7 +350,7 @@ public class SimpleSpline : CustomMonoBehaviour
             v_1 = p_1.MyTransform.position;
             v_2 = p_2.MyTransform.position;
             v_3 = p_3.MyTransform.position;
-            v_4 = p_3.MyTransform.position;
+            v_4 = p_4.MyTransform.position;
         }
         return true;
     }
@@ -444,7 +444,9 @@ public class SimpleSpline : CustomMonoBehaviour
             Gizmos.DrawLine(LastPoint.getPos(), out_connections_[i].FirstPoint.getPos());
         }
 
-        Gizmos.matrix.SetRow(2, new Vector4(SplinePoint.cp_gizmo_size_, SplinePoint.cp_gizmo_size_, SplinePoint.cp_gizmo_size_, 1));
+        Matrix4x4 gizmo_matrix = Gizmos.matrix;
+        gizmo_matrix.SetRow(2, new Vector4(SplinePoint.cp_gizmo_size_, SplinePoint.cp_gizmo_size_, SplinePoint.cp_gizmo_size_, 1));
+        Gizmos.matrix = gizmo_matrix;
         Vector3 offset = FirstPoint.MyTransform.up * .3f + FirstPoint.MyTransform.right * .3f;
         if(Camera.current != null) offset = Camera.current.transform.up*.3f;
         Gizmos.DrawIcon(FirstPoint.MyTransform.position + offset, "Spline", true);
