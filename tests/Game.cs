@@ -19,6 +19,16 @@ public static class Game
 		return data_path;
 	}
 
+	// what the program prints while run runs
+	public static string Log(Action run)
+	{
+		StringWriter log = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(log);
+		try { run(); } finally { Console.SetOut(console); }
+		return log.ToString();
+	}
+
 	public static T Find<T>(string name) where T : Component
 	{
 		GameObject go = Player.Find(name);

@@ -89,6 +89,24 @@ public class LeaderboardTests
 		Start(false, data);
 		Assert.Equal(CommunityManager.OpenKitState.PLAYER_LOGGED_IN_OPENKIT_AND_FB, Community.OKState);
 		Assert.Null(Player.Find("Notification"));
+
+		// the Facebook session closes (no one is signed in here): the state drops
+		Environment.SetEnvironmentVariable("OPENKIT_USER", "Nobody");
+		Community.UpdateLoginState();
+		Environment.SetEnvironmentVariable("OPENKIT_USER", null);
+		Assert.Equal(CommunityManager.OpenKitState.LOGIN_PENDING, Community.OKState);
+	}
+
+	[Fact]
+	public void ALoginSeenByTheFrameBeforeTheDialogsDismissAnswersOnce()
+	{
+		Start(false);
+		OKManager.ShowLoginToOpenKitWithDismissCallback(null);
+		Player.Wait(0.1f);
+		int calls = 0;
+		Community.LoginIntoOpenkit(ok => ++calls);
+		Player.Wait(0.5f);
+		Assert.Equal(1, calls);
 	}
 
 	[Fact]

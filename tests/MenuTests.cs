@@ -11,18 +11,9 @@ public class MenuTests
 	static readonly int gui_ = LayerMask.NameToLayer("GUI");
 	static readonly int box_layer_ = LayerMask.NameToLayer("GUIMessageBox");
 
-	static string Log(Action run)
-	{
-		StringWriter log = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(log);
-		try { run(); } finally { Console.SetOut(console); }
-		return log.ToString();
-	}
-
 	static string Do(params string[] lines)
 	{
-		return Log(() => { foreach (string line in lines) Player.Execute(line); });
+		return Game.Log(() => { foreach (string line in lines) Player.Execute(line); });
 	}
 
 	static bool Shown(string name) { return Player.Find(name) != null; }

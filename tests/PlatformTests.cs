@@ -155,6 +155,9 @@ public class PlatformTests
 		Assert.Equal(0.75f, sun.intensity);
 		Assert.Equal(LightShadows.None, sun.shadows);
 		Assert.False(Game.Find<Light>("Floodlight").enabled);
+		// a later load's post-process leaves the lights it has already adjusted
+		SceneManager.load_scene_postprocess_();
+		Assert.Equal(0.75f, sun.intensity);
 		Assert.NotNull(Player.Find("SceneryMIN_LEVEL_"));
 		Assert.Null(Player.Find("SceneryMID_LEVEL_"));
 		Assert.Null(Player.Find("SceneryMAX_LEVEL_"));
@@ -184,6 +187,10 @@ public class PlatformTests
 		Assert.False(match(SystemConfigrationParams.platform, ComparisonType.BIGGER_EQUAL_VALUE, "2"));
 		// an iPad model compares as generation 4, whatever its number
 		Assert.True(match(SystemConfigrationParams.deviceModel, ComparisonType.MATCH_VALUE, "iPad4,1"));
+		// other models by the whole number before the comma
+		system[(int)SystemConfigrationParams.deviceModel] = "iPhone10,3";
+		Assert.True(match(SystemConfigrationParams.deviceModel, ComparisonType.BIGGER_EQUAL_VALUE, "iPhone9,1"));
+		Assert.False(match(SystemConfigrationParams.deviceModel, ComparisonType.MATCH_VALUE, "iPhone0,1"));
 	}
 
 	[Fact]

@@ -138,6 +138,13 @@ public class RaceTests
 		Vector3 before = Skier.transform.position;
 		Player.Wait(0.5f);
 		Assert.True(Skier.transform.position.z > before.z);
+		// an up-factor parameter with no override transform leaves the frame running
+		Transform model = Skier.override_transform_;
+		Skier.up_factor_param = Skier.balance_peram_;
+		Skier.override_transform_ = null;
+		Assert.DoesNotContain("Exception", Game.Log(() => Player.Wait(0.1f)));
+		Skier.up_factor_param = null;
+		Skier.override_transform_ = model;
 		SpeedMomentumSetting setting = Skier.momentum_speed_settings_[(int)Skier.current_momentum_level_];
 		Assert.Equal(setting.rider_range_.getAtFactor(Skier.getCurrentSpeedFactor()), Skier.Follower.speed_, 4);
 		ReplacementSampleSkiRecorder first = Race.race_pregress_.getFeature(0).replay_data_;
@@ -179,6 +186,15 @@ public class RaceTests
 		Assert.Same(offered[2], Tricks.getCurrentTrick());
 		Player.Wait(1);
 		Assert.Equal(offered[2].TrickName, text("TrickText"));
+
+		// a button without a scale tween still fades in; a skier without a switch parameter still takes a trick
+		TrickButtonWrapper wrapper = Player.Find("TrickSlot1/TrickButton(Clone)").GetComponent<TrickButtonWrapper>();
+		UnityEngine.Object.DestroyImmediate(wrapper.GetComponent<TweenScale>());
+		wrapper.setTrick(0, wrapper.transform.parent, offered[0]);
+		Assert.Equal(0.15f, wrapper.GetComponent<TweenAlpha>().delay, 4);
+		Skier.switch_param_ = null;
+		Skier.setTrick(offered[0], 0, 0f);
+		Assert.Same(offered[0], Skier.getTrick());
 	}
 
 	[Fact]
@@ -196,8 +212,16 @@ public class RaceTests
 		// show gives the bar's fill and the trick's window in the bar's units
 		Assert.Equal(string.Format("SpeedBar/Speed/SpeedFill: [speed_fill] at 0 width {0:0.##}", 400f * speed), shown("SpeedBar/Speed/SpeedFill"));
 		Assert.Equal(string.Format("Speed/TrickTarget/TargetWindow: [target_window] at {0:0.##} width {1:0.##}", 400f * trick.speed_range_.getCenter(), 400f * trick.speed_range_.getRange()), shown("Speed/TrickTarget/TargetWindow"));
+		// a held touch goes on along the brake's slow-motion curve
+		SkiSpeedControlState brake = Game.Find<SkiSpeedControlState>("SpeedControl");
+		ScaledCurve slomo = brake.slomo_effect;
+		brake.slomo_effect = new ScaledCurve(AnimationCurve.Linear(0, 1, 1, 0.4f), 1, 1);
 		Player.Execute("touch down");
+		Player.Wait(0.1f);
+		float held = brake.GetComponent<Slowmo>().ConstTimeFac;
 		Player.Wait(0.2f);
+		Assert.True(brake.GetComponent<Slowmo>().ConstTimeFac < held - 0.05f);
+		brake.slomo_effect = slomo;
 		Assert.True(Time.timeScale < 1f);
 		Assert.True(Skier.getCurrentSpeedFactor() < speed);
 

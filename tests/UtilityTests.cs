@@ -32,15 +32,6 @@ public class UtilityTests
 		return new Touch(finger, new Vector2(x * Screen.width, 360), phase, 1);
 	}
 
-	static string Log(System.Action run)
-	{
-		StringWriter log = new StringWriter();
-		TextWriter console = System.Console.Out;
-		System.Console.SetOut(log);
-		try { run(); } finally { System.Console.SetOut(console); }
-		return log.ToString();
-	}
-
 	class Listener : SkiStateNotificationInterface
 	{
 		public string got_ = "";
@@ -80,7 +71,7 @@ public class UtilityTests
 		stingers_ = "";
 		HotCoolYoursWrapper hud = SkiRaceGameScene.Instance.gameObject.GetComponentsInChildren<HotCoolYoursWrapper>(true)[0];
 		int level = 0;
-		ride_ = Log(() =>
+		ride_ = Game.Log(() =>
 		{
 			Player.Execute("click RouteEasy");
 			levels_ += " " + momentum.old_sound_level_ + " " + JukeboxPlayer.Instance.current_sound_level_;
@@ -135,6 +126,23 @@ public class UtilityTests
 		Race();
 		Assert.StartsWith("RIDING GroundToAir AIR LandOnRail RAIL RailToAir AIR LandOnGround RIDING GroundToAir AIR LandOnRail RAIL ", heard_);
 		Assert.Equal("", wrong_);
+
+		// a system's instance sits at its attachment, which keeps its place
+		Transform skis = null;
+		ParticleController particles = null;
+		Scene(() =>
+		{
+			GameObject skier = Build.Obj("Skier", null);
+			skier.AddComponent<SkiEffects>();
+			skis = Build.Obj("Skis", skier.transform).transform;
+			skis.localPosition = new Vector3(0, -1, 0);
+			particles = skier.AddComponent<ParticleController>();
+			particles.riding_ = new AttachedParticle { system_ = Build.Add<ParticleSystem>("SnowSpray", null), attached_transforms_ = new[] { skis } };
+			particles.rail_ = particles.air_ = new AttachedParticle();
+		});
+		Assert.Equal(new Vector3(0, -1, 0), skis.localPosition);
+		Assert.Same(skis, particles.riding_.created_instances_[0].transform.parent);
+		Assert.Equal(Vector3.zero, particles.riding_.created_instances_[0].transform.localPosition);
 	}
 
 	[Fact]
@@ -167,6 +175,13 @@ public class UtilityTests
 		Assert.Equal(0.25f, Time.timeScale);
 		slowmo.FinishEvent();
 		Assert.Equal(1f, Time.timeScale);
+
+		// a constant factor of zero does not stop the clock: the event still ends
+		slowmo.ConstTimeFac = 0f;
+		slowmo.setTimer(0.5f, finished.Add, true);
+		Frames(1f);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(new[] { timer, slowmo, slowmo }, finished);
 	}
 
 	[Fact]
@@ -198,6 +213,14 @@ public class UtilityTests
 		Assert.True(monitor.IsInputActive("break", ref pos));
 		Assert.Equal(0.6f * Screen.width, pos.x);
 		Frames(frame_);
+
+		// an area registered with a plain callback hears a tap's start and release
+		monitor.clearAllInputAreas();
+		monitor.registerInputArea("plain", InputType.TAP, new Rect(0, 0, Screen.width, Screen.height), () => got += "plain ");
+		got = "";
+		Frames(frame_, T(0, 0.5f, TouchPhase.Began));
+		Frames(frame_, T(0, 0.5f, TouchPhase.Ended));
+		Assert.Equal("plain plain ", got);
 	}
 
 	[Fact]
@@ -271,7 +294,7 @@ public class UtilityTests
 		Game.Start();
 		MomentumSoundController momentum = MomentumSoundController.Instance;
 		// as SkiPlayingState starts a race, then SpeedControlBar reports each evaluation: points, then the momentum level
-		System.Func<float, MomentumSoundLevel, string> trick = (points, level) => Log(() => { momentum.triggerEvaluationSound(points); momentum.setEvaluation(level); });
+		System.Func<float, MomentumSoundLevel, string> trick = (points, level) => Game.Log(() => { momentum.triggerEvaluationSound(points); momentum.setEvaluation(level); });
 		momentum.r_eset();
 		Assert.Equal(MomentumSoundLevel.HOT, JukeboxPlayer.Instance.current_sound_level_);
 		string cool = trick(60, MomentumSoundLevel.COOL);
@@ -352,5 +375,46 @@ public class UtilityTests
 		Assert.Equal(new[] { y }, gos);
 		ArrayUtil.ArrayRemove(ref gos, y);
 		Assert.Null(gos);
+		ArrayUtil.ArrayRemove(ref gos, y);
+		Assert.Null(gos);
+	}
+
+	[Fact]
+	public void CubicSplinesSampleTheirFourPointsInConnectionsAreFoundAndFactorsClampWhenAsked()
+	{
+		SimpleSpline a = null, b = null;
+		Scene(() =>
+		{
+			a = Build.Add<SimpleSpline>("A", null);
+			a.spline_type_ = SplineType.Cubic;
+			for (int i = 0; i < 4; ++i)
+			{
+				Build.Obj("cp_" + i, a.transform).AddComponent<SplinePoint>().transform.position = new Vector3(i, i == 3 ? 5 : 0, 0);
+			}
+			b = Build.Add<SimpleSpline>("B", null);
+			Build.Obj("cp_0", b.transform).AddComponent<SplinePoint>();
+		});
+		SplinePoint[] p = a.spline_points_;
+		Assert.Equal(-0.3125f, SimpleSpline.GetSample(0.5f, p[0], p[1], p[2], p[3]).y, 4);
+		// b follows a and leads nowhere
+		a.addOutConnection(b, true);
+		Assert.Equal(0, b.getInConectionIndex(a));
+
+		Assert.Equal(new[] { 1f, 1.5f }, new[] { FloatUtil.getFactorBetween(3f, 0f, 2f), FloatUtil.getFactorBetween(3f, 0f, 2f, false) });
+	}
+
+	[Fact]
+	public void ARecorderPausedResumesWhereItWasAndAnotherModeStartsOver()
+	{
+		ReplacementSampleSkiRecorder recorder = new ReplacementSampleSkiRecorder();
+		recorder.setStatePlay();
+		recorder.elapsed_time_ = 2f;
+		recorder.buffer_itt_ = 5;
+		recorder.setStatePause();
+		recorder.setStatePlay();
+		Assert.Equal(new[] { 2f, 5f }, new[] { recorder.elapsed_time_, recorder.buffer_itt_ });
+		recorder.setStatePause();
+		recorder.setStateRecord();
+		Assert.Equal(new[] { 0f, 0f }, new[] { recorder.elapsed_time_, recorder.buffer_itt_ });
 	}
 }
