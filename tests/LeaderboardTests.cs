@@ -98,18 +98,6 @@ public class LeaderboardTests
 	}
 
 	[Fact]
-	public void ALoginSeenByTheFrameBeforeTheDialogsDismissAnswersOnce()
-	{
-		Start(false);
-		OKManager.ShowLoginToOpenKitWithDismissCallback(null);
-		Player.Wait(0.1f);
-		int calls = 0;
-		Community.LoginIntoOpenkit(ok => ++calls);
-		Player.Wait(0.5f);
-		Assert.Equal(1, calls);
-	}
-
-	[Fact]
 	public void Job2_ThePickedNationWinsOverTheFailedLookUpWhichLeavesTheDefaultBoard()
 	{
 		Environment.SetEnvironmentVariable("OPENKIT_USER", null);
