@@ -232,7 +232,8 @@ public class ReplacementSampleSkiRecorder
         bool resumed = recording_state_ == RecorderState.PAUSE && set_state == paused_state_;
         if (recording_state_ != set_state)
         {
-            paused_state_ = set_state == RecorderState.PAUSE ? recording_state_ : paused_state_;
+            if (set_state == RecorderState.PAUSE)
+                paused_state_ = recording_state_;
             recording_state_ = set_state;
             on_state_change_.Invoke(this);
         }
