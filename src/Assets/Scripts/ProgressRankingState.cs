@@ -334,14 +334,14 @@ public class ProgressRankingState : CustomMonoBehaviour
     private void moveToLocal()
     {
         buttons_[(int)RankingState].SetSelected(false);
-        buttons_[0].SetSelected(true);
+        buttons_[(int)RankingSubstate.Country].SetSelected(true);
         RankingState = RankingSubstate.Country;
         RefreshFromContent();
     }
     private void moveToGlobal()
     {
         buttons_[(int)RankingState].SetSelected(false);
-        buttons_[1].SetSelected(true);
+        buttons_[(int)RankingSubstate.Global].SetSelected(true);
         RankingState = RankingSubstate.Global;
         RefreshFromContent();
     }
@@ -349,7 +349,7 @@ public class ProgressRankingState : CustomMonoBehaviour
     private void moveToFriends()
     {
         buttons_[(int)RankingState].SetSelected(false);
-        buttons_[2].SetSelected(true);
+        buttons_[(int)RankingSubstate.Friends].SetSelected(true);
         RankingState = RankingSubstate.Friends;
         RefreshFromContent();
     }

@@ -127,7 +127,7 @@ public class RuntimeQualityManager : MonoBehaviour
 	
 	void setupSystemConfigurationParams()
 	{
-		current_configuration_settings_ = new string[32];
+		current_configuration_settings_ = new string[(int)SystemConfigrationParams.NUM_PARAMS_];
 		
 		current_configuration_settings_[(int)SystemConfigrationParams.operatingSystem] = SystemInfo.operatingSystem;
 		current_configuration_settings_[(int)SystemConfigrationParams.platform] = Application.platform.ToString();

@@ -22,7 +22,7 @@ public class SpeedControlBar : CustomMonoBehaviour
     {
         trick_controll_bar_.MyGameObject.SetActive(false);
         hot_cool_yours_wrapper_.setMomentumLevel(SectionedMomentumLevel.LOW);
-        speed_bar_wrapper_.setColor(momentum_color_[0]);
+        speed_bar_wrapper_.setColor(momentum_color_[(int)SectionedMomentumLevel.LOW]);
         speed_bar_wrapper_.trick_target_.MyGameObject.SetActive(false);
         speed_bar_wrapper_.setBarFactor(0.001f);
 
