@@ -92,10 +92,10 @@ public class LeaderboardTest : MonoBehaviour
         okscore.displayString = score_int.ToString() + " pts";
         okscore.metadata = 2;
 		
-		OKScore okscore_cold = new OKScore( score_int, lb_country_test_id );
-        okscore_cold.displayString = score_int.ToString() + " pts";
+		OKScore okscore_country = new OKScore( score_int, lb_country_test_id );
+        okscore_country.displayString = score_int.ToString() + " pts";
 		
-		com_mgr_.UploadScore( okscore, okscore_cold, new OKLeaderboardDataPusher.UploadFinishCallback(uploadGlobalFinished), new OKLeaderboardDataPusher.UploadFinishCallback(uploadCountryFinished) );
+		com_mgr_.UploadScore( okscore, okscore_country, new OKLeaderboardDataPusher.UploadFinishCallback(uploadGlobalFinished), new OKLeaderboardDataPusher.UploadFinishCallback(uploadCountryFinished) );
 	}
 	
 	void uploadGlobalFinished( OKLeaderboardDataPusher sender )

@@ -15,8 +15,8 @@ public class AmazonPlatform : PlatformImpl
 
 	public override void InitPlayService()
 	{
-		GameObject AchievementManager = (GameObject)Instantiate(Resources.Load("Prefabs/AmazonGameCircleManager"));
-		AchievementManager.transform.parent = gameObject.transform;
+		GameObject gameCircleManager = (GameObject)Instantiate(Resources.Load("Prefabs/AmazonGameCircleManager"));
+		gameCircleManager.transform.parent = gameObject.transform;
 
 		bool enableAGSLogging = false;
 		bool requestAchievementUpdates = ComponentSingleton<Platform>.Instance.supports_achievements_;

@@ -8,12 +8,12 @@ public class PauseController : CustomMonoBehaviour {
 	{
 		if (ComponentSingleton<SkiRaceGameScene>.Instance && pause_obj_)
 		{
-			bool paused = ComponentSingleton<SkiRaceGameScene>.Instance.is_pause_avaliable_;
+			bool pause_available = ComponentSingleton<SkiRaceGameScene>.Instance.is_pause_avaliable_;
 
-			if(!pause_obj_.activeInHierarchy && paused)
+			if(!pause_obj_.activeInHierarchy && pause_available)
 			{
 				pause_obj_.SetActive(true);
-			}else if (pause_obj_.activeInHierarchy && !paused)
+			}else if (pause_obj_.activeInHierarchy && !pause_available)
 			{
 				pause_obj_.SetActive(false);
 			}

@@ -345,14 +345,14 @@ public class SkiController : CustomMonoBehaviour
         {
             return;
         }
-        float speed_factor_ = spline_follower_.current_progress_;
-        float break_factor_ = spline_follower_.last_section_prec_;
+        float spline_progress = spline_follower_.current_progress_;
+        float cp_progress = spline_follower_.last_section_prec_;
 
         if (spline_follower_.spline_sample_.Current.Spline != spline_follower_.spline_sample_.Next.Spline)
         {
-            speed_factor_ = 1;
+            spline_progress = 1;
         }
-        spline_animation_params_.SetAnimParams(animation_controller_, speed_factor_, break_factor_, curret_trick_, debug_spline_anim_ ? (spline_follower_.spline_sample_.Current.Spline.name + "//" + spline_follower_.spline_sample_.Current.name) : string.Empty);
+        spline_animation_params_.SetAnimParams(animation_controller_, spline_progress, cp_progress, curret_trick_, debug_spline_anim_ ? (spline_follower_.spline_sample_.Current.Spline.name + "//" + spline_follower_.spline_sample_.Current.name) : string.Empty);
 
     }
 

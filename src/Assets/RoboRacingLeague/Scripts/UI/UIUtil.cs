@@ -59,20 +59,20 @@ public static class UIUtil
 	
 	public static string GetRankString(int rank)
 	{
-		int last_2_char = rank%10;
-		int mid_2_char = Mathf.FloorToInt( (float)rank/10.0f );
-		int last_2_char2 = mid_2_char % 10;
+		int last_digit = rank%10;
+		int tens = Mathf.FloorToInt( (float)rank/10.0f );
+		int tens_digit = tens % 10;
 		
 		switch(Application.systemLanguage)
 		{
 			case SystemLanguage.English:
-				if(last_2_char2 == 1)
+				if(tens_digit == 1)
 					return "th";
-				else if (last_2_char == 1)
+				else if (last_digit == 1)
 					return "st";
-				else if(last_2_char == 2)
+				else if(last_digit == 2)
 					return "nd";
-				else if (last_2_char == 3)
+				else if (last_digit == 3)
 					return "rd";
 				else 
 					return "th";

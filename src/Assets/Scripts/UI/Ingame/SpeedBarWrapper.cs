@@ -33,9 +33,9 @@ public class SpeedBarWrapper : CustomMonoBehaviour {
 		Vector3 target_position_ = ((max_pos_.localPosition - min_pos_.localPosition) * center_);
 		trick_target_.MyTransform.localPosition = VectorUtil.NoY(target_position_);
 	
-		Vector3 scaled_position_ = VectorUtil.NoY((max_pos_.localPosition - min_pos_.localPosition) * target_range.getRange());
-		scaled_position_.y = trick_target_.Scaled_target_.transform.localScale.y;
-		trick_target_.Scaled_target_.transform.localScale = scaled_position_;
+		Vector3 target_scale_ = VectorUtil.NoY((max_pos_.localPosition - min_pos_.localPosition) * target_range.getRange());
+		target_scale_.y = trick_target_.Scaled_target_.transform.localScale.y;
+		trick_target_.Scaled_target_.transform.localScale = target_scale_;
 		
 		trick_target_.trick_text_.text = trick_string_;
 		
@@ -52,9 +52,9 @@ public class SpeedBarWrapper : CustomMonoBehaviour {
 	
 	public void setBarFactor(float factor_)
 	{
-		Vector3 setPosition_ = scaled_bar_.cachedTransform.localScale;
-		setPosition_.x = Mathf.Max( 0.0001f, ((max_pos_.localPosition - min_pos_.localPosition) * factor_).x);
-		scaled_bar_.cachedTransform.localScale = setPosition_;
+		Vector3 bar_scale_ = scaled_bar_.cachedTransform.localScale;
+		bar_scale_.x = Mathf.Max( 0.0001f, ((max_pos_.localPosition - min_pos_.localPosition) * factor_).x);
+		scaled_bar_.cachedTransform.localScale = bar_scale_;
 	}
 	
 	public void setColor(Color setColor)
