@@ -159,9 +159,7 @@ public class SkiSpeedControlState : CustomMonoBehaviour
 
         float diff = controll_bar_.getCurrentTargetEvaluation();
         
-        float result = diff - diff * time_factor;
-
-        return result;
+        return diff - diff * time_factor;
     }
 
 

@@ -316,8 +316,7 @@ public abstract class ReplacementObjectSamplerBase : CustomMonoBehaviour
 
 	public virtual bool SampleNeeded(ref float last_sampled_, float sample_rate_,float elapsed_time_)
 	{
-		float _current_ = elapsed_time_;
-		if (Mathf.Abs(_current_ - last_sampled_) > sample_rate_)
+		if (Mathf.Abs(elapsed_time_ - last_sampled_) > sample_rate_)
 		{
 			last_sampled_ += sample_rate_;
 			return true;

@@ -114,8 +114,8 @@ public class RailControllState : CustomMonoBehaviour
 
         balance_factor = balance_movement_.Value / 100f;
 
-		float nose = noise_curve.Evaluate(balance_time_ % nose_freq/ nose_freq);
-		balance_factor += nose * 0.3f;
+		float noise = noise_curve.Evaluate(balance_time_ % nose_freq/ nose_freq);
+		balance_factor += noise * 0.3f;
         balance_factor = Mathf.Clamp01(balance_factor);
 
 
@@ -149,9 +149,7 @@ public class RailControllState : CustomMonoBehaviour
 
     public float getBalanceControlEvaluation()
     {
-        float diff = speed_bar_.getCurrentTargetEvaluation();
-
-        return diff;
+        return speed_bar_.getCurrentTargetEvaluation();
     }
 
     public void leftDown()

@@ -33,8 +33,7 @@ public class FeatureDesc : ScriptableObject {
 
 	public bool IsEnabled(int in_id_, int out_id) {
 		int feature_choice_ind_offset = (in_id_ >= 2) ? 1 : 0;
-		int calc_index = feature_choice_ind_offset + out_id;
-		return choice_enabled_transforms_[ArrayUtil.clampLength( calc_index, choice_enabled_transforms_.Length )];
+		return choice_enabled_transforms_[ArrayUtil.clampLength( feature_choice_ind_offset + out_id, choice_enabled_transforms_.Length )];
 	}
 
 	public bool IsChoiceEnabled(int index) {

@@ -234,7 +234,7 @@ public class MessageBox : CustomMonoBehaviour
 			IsVisible = false;
 
 			uiCamera.eventReceiverMask = 1 << ngui_layer_;
-			uiCamera.eventReceiverMask |= ( 1 << (ngui_messagebox_layer_ & 31));
+			uiCamera.eventReceiverMask |= ( 1 << ngui_messagebox_layer_);
 
 			if (onClosed != null) 
 				onClosed(true);

@@ -101,14 +101,12 @@ public class Serializer : MonoBehaviour
 
         try
         {
-            String xml;
             MemoryStream memoryStream = new MemoryStream();
             XmlSerializer xs = new XmlSerializer(obj.GetType());
             XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, Encoding.GetEncoding("ISO-8859-1"));
             xs.Serialize(xmlTextWriter, obj);
             memoryStream = (MemoryStream)xmlTextWriter.BaseStream;
-            xml = ByteArrayToString(memoryStream.ToArray());
-            return xml;
+            return ByteArrayToString(memoryStream.ToArray());
         }
         catch (Exception e)
         {

@@ -221,8 +221,7 @@ public static class ArrayUtil
   public static void Swap<T>(ref T[] array, int index_a, int index_b) where T : class
   {
     T tmp = array[index_a];
-    T tmp_2 = array[index_b];
-    array[index_a] = tmp_2;
+    array[index_a] = array[index_b];
     array[index_b] = tmp;
   }
 
@@ -286,7 +285,7 @@ public class DelegateWrap<DelegateType> where DelegateType : class
   {
     if (delegate_ != null)
     {
-      delegate_((DelegateType) input);
+      delegate_(input);
     }
   }
 }

@@ -66,9 +66,7 @@ public static class CurveUtills
       Keyframes[i].inTangent = float.PositiveInfinity;
     }
 
-    var new_curve = new AnimationCurve(Keyframes);
-
-    return new_curve;
+    return new AnimationCurve(Keyframes);
   }
 
 }

@@ -36,7 +36,7 @@ public class QuavitecMain : ComponentSingleton<QuavitecMain>
 
         if (Localization.instance == null)
         {
-            base.gameObject.AddComponent<Localization>();
+            gameObject.AddComponent<Localization>();
         }
     }
 

@@ -189,7 +189,7 @@ public class SkiMenuSceneState : ComponentSingleton<SkiMenuSceneState>
             MessageCenterLoca   = Localization.Localize(msg_loca),
             ButtonCenterLoca    = "ok1",
             LockUI              = true,
-            MessageType         = global::MessageBox.MessageType.Medal,
+            MessageType         = MessageBox.MessageType.Medal,
             ImageName           = image_name,
             ImageTexture        = null
         });
@@ -205,7 +205,7 @@ public class SkiMenuSceneState : ComponentSingleton<SkiMenuSceneState>
             MessageCenterLoca   = desc.LocedDesc,
             ButtonCenterLoca    = "ok1",
             LockUI              = false,
-            MessageType         = global::MessageBox.MessageType.Achievement,
+            MessageType         = MessageBox.MessageType.Achievement,
             ImageName           = string.Empty,
             ImageTexture        = desc.big_img_
         });

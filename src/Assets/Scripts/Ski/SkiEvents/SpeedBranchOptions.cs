@@ -47,10 +47,9 @@ public class SpeedBranchOptions : CustomMonoBehaviour {
 		{
 			insert4PositionsAtEndOfSpline(my_spline_); //dirty hack to emulate 2s prewind pos
 			Transform splineEnd = my_spline_.LastPoint.PrevPoint.PrevPoint.MyTransform;
-			GameObject newMarker = Instantiate(ComponentSingleton<SkiRaceGameScene>.Instance.marker_prefab_, 
+			test_marker_ = Instantiate(ComponentSingleton<SkiRaceGameScene>.Instance.marker_prefab_, 
 					splineEnd.position, 
 					Quaternion.LookRotation(my_spline_.LastPoint.PrevPoint.PrevPoint.getLinSplineFroward(0), Vector3.up)) as GameObject;
-			test_marker_ = newMarker;
 		}
 	}
 	

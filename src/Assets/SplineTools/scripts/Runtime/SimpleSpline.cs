@@ -101,7 +101,7 @@ public class SimpleSpline : CustomMonoBehaviour
 	    if (delete)
         {
 		    for (int i = 0; i < NumPoints; i++)
-                DestroyImmediate((UnityEngine.Object)spline_points_[i]);
+                DestroyImmediate(spline_points_[i]);
 	    }
 
 	    spline_points_ = null;
@@ -421,8 +421,7 @@ public class SimpleSpline : CustomMonoBehaviour
             {
                 cache_index = index;
                 float step = 1f/(prec_length);
-                float result = prev + step * FloatUtil.getFactorBetween(non_equalized, prev, next);                
-                return result;
+                return prev + step * FloatUtil.getFactorBetween(non_equalized, prev, next);
             }
         }
         return non_equalized;

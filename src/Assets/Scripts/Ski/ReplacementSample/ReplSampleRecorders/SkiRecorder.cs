@@ -33,8 +33,8 @@ public class SkiRecorder : ReplacementObjectSamplerBase {
 		set_to_sample_.balance_factor_	= ski_controller_.balance_factor_;
 		set_to_sample_.brake_factor_	= ski_controller_.brake_factor_;
 		set_to_sample_.grab_factor_		= ski_controller_.grab_factor_;
-		set_to_sample_.speed_factor_	= (float) ski_controller_.test_speed_.Value;
-		set_to_sample_.speed_vel_		= (float) ski_controller_.test_speed_.DampVel;
+		set_to_sample_.speed_factor_	= ski_controller_.test_speed_.Value;
+		set_to_sample_.speed_vel_		= ski_controller_.test_speed_.DampVel;
 		set_to_sample_.choice_branch_id_= ski_controller_.Follower.branch_choice_;
 		
 		set_to_sample_.trick_desc_ = ski_controller_.getTrick();
