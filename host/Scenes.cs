@@ -48,7 +48,7 @@ public static class Scenes
 			android.custom_quality_[i].shadowDistance = 10f * i;
 		}
 		android.material_swaplist_root_ = "Materials/Android";
-		android.material_swaps_ = Build.Asset<MaterialSwaplist>("AndroidMaterials");
+		android.material_swaps_ = Build.Asset<MaterialSwapList>("AndroidMaterials");
 		android.material_swaps_.material_swap_list_ = new MaterialSwap[] { new MaterialSwap { src_material_ = "SnowMobile", dst_material_ = "Snow" } };
 		Material snow_mobile = new Material(new Shader { name = "Mobile/Unlit" }) { name = "SnowMobile", shaderKeywords = new string[] { "FOG_LINEAR" } };
 		Resources.Register("Materials/Android/SnowMobile", snow_mobile);

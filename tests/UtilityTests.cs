@@ -295,7 +295,7 @@ public class UtilityTests
 		MomentumSoundController momentum = MomentumSoundController.Instance;
 		// as SkiPlayingState starts a race, then SpeedControlBar reports each evaluation: points, then the momentum level
 		System.Func<float, MomentumSoundLevel, string> trick = (points, level) => Game.Log(() => { momentum.triggerEvaluationSound(points); momentum.setEvaluation(level); });
-		momentum.r_eset();
+		momentum.reset();
 		Assert.Equal(MomentumSoundLevel.HOT, JukeboxPlayer.Instance.current_sound_level_);
 		string cool = trick(60, MomentumSoundLevel.COOL);
 		Assert.Matches("play percent(.|\n)*play crowd_clapping_(.|\n)*play momentum_cool", cool);

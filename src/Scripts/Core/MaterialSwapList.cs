@@ -8,6 +8,6 @@ public class MaterialSwap
 	public string	dst_material_ = string.Empty;
 }
 
-public class MaterialSwaplist : ScriptableObject {
+public class MaterialSwapList : ScriptableObject {
 	public MaterialSwap [] material_swap_list_;
 }

@@ -34,7 +34,7 @@ public class PlatformConfig : ScriptableObject {
 
 	public String	custom_platform_controller_ = string.Empty;
 
-	public MaterialSwaplist 		material_swaps_;
+	public MaterialSwapList 		material_swaps_;
 
 	public ShaderSwapList			shader_swaps_;
 

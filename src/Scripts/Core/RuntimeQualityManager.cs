@@ -292,7 +292,7 @@ public class RuntimeQualityManager : MonoBehaviour
 		current_platform_config_.max_quality_setting_ = Mathf.Min( current_platform_config_.max_quality_setting_, QualitySettings.names.Length -1 );
 	}
 	
-	public MaterialSwaplist getPlatformMaterialSwaps( out string swap_root )
+	public MaterialSwapList getPlatformMaterialSwaps( out string swap_root )
 	{
 		swap_root = current_platform_config_.material_swaplist_root_;
 		return current_platform_config_.material_swaps_;

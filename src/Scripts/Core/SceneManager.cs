@@ -131,7 +131,7 @@ public class SceneManager : MonoBehaviour
 		
 		string path_root = string.Empty;
 		
-		MaterialSwaplist mswap_list = RuntimeQualityManager.instance_.getPlatformMaterialSwaps( out path_root );
+		MaterialSwapList mswap_list = RuntimeQualityManager.instance_.getPlatformMaterialSwaps( out path_root );
 		
 		ShaderSwapList shader_swaps = RuntimeQualityManager.instance_.getPlatformShaderSwaps();
 		

@@ -33,7 +33,7 @@ public class SkiPlayingState : CustomMonoBehaviour {
 	void OnEnable ()
     {
         ComponentSingleton<SoundTools>.Instance.playSoundOneShot( "start_race", 0, ComponentSingleton<AudioMixer>.Instance.race_start_vol_, false, 1.0f, 1.0f, SoundTools.OneShotOutput.DEFAULT );
-        ComponentSingleton<MomentumSoundController>.Instance.r_eset();
+        ComponentSingleton<MomentumSoundController>.Instance.reset();
         sound_level_ = MomentumSoundLevel.HOT;
         ski_controller_.enabled = true;
         ski_controller_.spline_follower_.addFinishedDelegate( this.FinishedPath );

@@ -240,7 +240,7 @@ public class CommunityManager : OKBaseInitializer
         );
     }
 
-    #region Raking
+    #region Ranking
     //---------------------------------------------------------------------
     public void DownloadScores(int global_lb, int country_lb, OKLeaderboardDataLoader.LoadFinishCallback global_callback, OKLeaderboardDataLoader.LoadFinishCallback country_callback)
     {
@@ -265,7 +265,7 @@ public class CommunityManager : OKBaseInitializer
         downloads_[score_type] = new OKLeaderboardDataLoader(lb_id, true, false);
         downloads_[score_type].ExecuteGetScoresAsync(callback);
     }
-    #endregion Raking
+    #endregion Ranking
 
 
     #region Uploading

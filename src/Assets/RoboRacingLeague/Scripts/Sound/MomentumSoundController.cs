@@ -35,7 +35,7 @@ public class MomentumSoundController : ComponentSingleton<MomentumSoundControlle
 		
 	}
 	
-	public void r_eset()
+	public void reset()
 	{
 		old_sound_level_ = MomentumSoundLevel.HOT;
 		num_succ_tricks_in_a_row_ = 0;
