@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 
 /// <summary>
-/// Scales input for evaluation by multiplying with in_and the output with out_val;
+/// Scales input for evaluation by multiplying with in_ and the output with out_;
 /// </summary>
 [Serializable]
 public class ScaledCurve
