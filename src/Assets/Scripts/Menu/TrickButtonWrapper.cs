@@ -80,9 +80,10 @@ public class TrickButtonWrapper : CustomMonoBehaviour
 		sprite_trans.localScale = new Vector3(new_width,
 		                                             sprite_trans.localScale.y, 1f);
 		
+		float slot_delay = (num_in_list+1) * 0.15f;
 		if (scaler_ != null)
 		{
-			scaler_.delay = (num_in_list+1) * 0.15f;
+			scaler_.delay = slot_delay;
 			scaler_.Reset();
 			scaler_.Play(true);
 
@@ -93,7 +94,7 @@ public class TrickButtonWrapper : CustomMonoBehaviour
 		
 		if (alpha_ != null)
 		{
-			alpha_.delay = (num_in_list+1) * 0.15f;
+			alpha_.delay = slot_delay;
 			alpha_.Reset();
 			alpha_.Play(true);
 		}
